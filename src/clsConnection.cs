@@ -1,5 +1,5 @@
 using System;
-namespace ClaViCo
+namespace EvlaVex
 {
 	public class clsConnection
 	{
