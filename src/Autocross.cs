@@ -4,8 +4,8 @@ using System.Linq;
 using System.Reflection;
 using InSimDotNet.Packets;
 
-namespace EvlaVex {
-    internal partial class EvlaVex {
+namespace ClaViCo {
+    internal partial class ClaViCo {
         public void AutocrossHud(byte ucid) {
             try {
             Data CN = CNS[ucid];
@@ -662,6 +662,60 @@ namespace EvlaVex {
                     break;
             }
             } catch { LogError(MethodBase.GetCurrentMethod().Name); }
+        }
+
+        /// <summary>X step of a length along the aligner direction (1 left, 2 right, 3 up, 4 down) at that heading</summary>
+        public short GetNewObjX(short length, byte heading, byte direction) {
+            double angle = 0.017453292519943295 * heading / AUT_HEADING_TO_DOUBLE;
+            switch (direction) {
+                case 1: return (short)(length * Math.Cos(angle));
+                case 2: return (short)(-length * Math.Cos(angle));
+                case 3: return (short)(length * Math.Sin(angle));
+                case 4: return (short)(-length * Math.Sin(angle));
+            }
+            return 0;
+        }
+
+        /// <summary>Y step of a length along the aligner direction (1 left, 2 right, 3 up, 4 down) at that heading</summary>
+        public short GetNewObjY(short length, byte heading, byte direction) {
+            double angle = 0.017453292519943295 * heading / AUT_HEADING_TO_DOUBLE;
+            switch (direction) {
+                case 1: return (short)(length * Math.Sin(angle));
+                case 2: return (short)(-length * Math.Sin(angle));
+                case 3: return (short)(-length * Math.Cos(angle));
+                case 4: return (short)(length * Math.Cos(angle));
+            }
+            return 0;
+        }
+
+        /// <summary>The point at that distance from X/Y, direction 'L', 'R', 'U' or 'D'</summary>
+        public KeyValuePair<short, short> GetNewXY(short x, short y, short distance, byte heading, char direction) {
+            byte aligner = (byte)("LRUD".IndexOf(direction) + 1);
+            return new KeyValuePair<short, short>((short)(x + GetNewObjX(distance, heading, aligner)), (short)(y + GetNewObjY(distance, heading, aligner)));
+        }
+
+        /// <summary>Width of an object, 16 = 1 metre</summary>
+        public short GetObjectWidth(byte index) {
+            foreach (OBJECT obj in AUX_OBJECTS) {
+                if (obj.INDEX == index) { return (short)Math.Round(obj.WIDTH * 16); }
+            }
+            return 0;
+        }
+
+        /// <summary>Length of an object, 16 = 1 metre</summary>
+        public short GetObjectLength(byte index) {
+            foreach (OBJECT obj in AUX_OBJECTS) {
+                if (obj.INDEX == index) { return (short)Math.Round(obj.LENGTH * 16); }
+            }
+            return 0;
+        }
+
+        public bool IdenticalXY(byte ucid, short x, short y) {
+            return CNS[ucid].Objects.Info.Any(o => o.X == x && o.Y == y);
+        }
+
+        public double HeadingToDegrees(byte heading) {
+            return heading / AUT_HEADING_TO_DOUBLE;
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Xml.XPath;
 using System.Net.NetworkInformation;
 using InSimDotNet;
-using InSimDotNet.Helpers;
 using InSimDotNet.Packets;
 
 namespace ClaViCo {

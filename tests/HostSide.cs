@@ -79,6 +79,7 @@ namespace Tests
         /// <summary>A chat line shown to that connection (255: everybody) containing the text.</summary>
         public JsonNode Message(byte ucid, string text) => WaitFor("IS_MTC", p => (int)p["UCID"] == ucid && ((string)p["Msg"]).Contains(text));
 
-        public JsonNode Button(byte ucid, byte id) => WaitFor("IS_BTN", p => (int)p["UCID"] == ucid && (int)p["ClickID"] == id);
+        /// <summary>A button drawn for that connection, with that text when one is given.</summary>
+        public JsonNode Button(byte ucid, byte id, string text = null) => WaitFor("IS_BTN", p => (int)p["UCID"] == ucid && (int)p["ClickID"] == id && (text == null || (string)p["Text"] == text));
     }
 }

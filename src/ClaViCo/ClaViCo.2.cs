@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using InSimDotNet;
 using System.Threading;
-using InSimDotNet.Objects;
 using System.IO.Ports;
 
 namespace ClaViCo

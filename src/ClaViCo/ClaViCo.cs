@@ -4,8 +4,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Reflection;
 using InSimDotNet;
-using InSimDotNet.Helpers;
-using InSimDotNet.Out;
 using InSimDotNet.Packets;
 using InSimDotNet.ClaViCo;
 

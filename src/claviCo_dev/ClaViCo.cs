@@ -5,7 +5,6 @@ using System.Linq;
 
 using InSimDotNet;
 using InSimDotNet.Packets;
-using InSimDotNet.Helpers;
 using InSimDotNet.ClaViCo;
 
 namespace ClaViCo

@@ -996,5 +996,239 @@ namespace ClaViCo
                 LogError(MethodBase.GetCurrentMethod().Name);
             }
         }
+
+        private void BTC(IS_BTC btc)
+        {
+            try
+            {
+                Data data = CNS[btc.UCID];
+                data.pBTC = btc;
+                data.OldClickID = data.ClickID;
+                data.ClickID = btc.ClickID;
+                data.DoubleClick = data.OldClickID == data.ClickID;
+                data.RightClick = btc.CFlags.HasFlag(ClickFlags.ISB_RMB);
+                data.CtrlClick = btc.CFlags.HasFlag(ClickFlags.ISB_CTRL);
+                data.ShiftClick = btc.CFlags.HasFlag(ClickFlags.ISB_SHIFT);
+                if (data.Layouts && btc.ClickID >= 100 && btc.ClickID <= 239)
+                {
+                    Layouts(data.UCID, btc.ClickID);
+                }
+                else if (data.Editor)
+                {
+                    AutocrossClicks(data.UCID, btc.ClickID);
+                }
+            }
+            catch
+            {
+                LogError(MethodBase.GetCurrentMethod().Name);
+            }
+        }
+
+        private void BTT(IS_BTT btt)
+        {
+            try
+            {
+                Data data = CNS[btt.UCID];
+                data.pBTT = btt;
+                data.ClickID = btt.ClickID;
+                data.BttText = btt.Text;
+                AutocrossBttClicks(data.UCID);
+            }
+            catch
+            {
+                LogError(MethodBase.GetCurrentMethod().Name);
+            }
+        }
+
+        private void CON(IS_CON con)
+        {
+            try
+            {
+                CNS[Get(con.A.PLID, "CON")].pCON = con;
+                CNS[Get(con.B.PLID, "CON")].pCON = con;
+            }
+            catch
+            {
+                LogError(MethodBase.GetCurrentMethod().Name);
+            }
+        }
+
+        private void CPR(IS_CPR cpr)
+        {
+            try
+            {
+                Data data = CNS[cpr.UCID];
+                data.pCPR = cpr;
+                data.Playername = cpr.PName;
+                data.Plate = cpr.Plate;
+            }
+            catch
+            {
+                LogError(MethodBase.GetCurrentMethod().Name);
+            }
+        }
+
+        private void CRS(IS_CRS crs)
+        {
+            try
+            {
+                CNS[Get(crs.PLID, "CRS")].pCRS = crs;
+            }
+            catch
+            {
+                LogError(MethodBase.GetCurrentMethod().Name);
+            }
+        }
+
+        private void LAP(IS_LAP lap)
+        {
+            try
+            {
+                Data data = CNS[Get(lap.PLID, "LAP")];
+                data.pLAP = lap;
+                data.Lap = lap.LapsDone;
+            }
+            catch
+            {
+                LogError(MethodBase.GetCurrentMethod().Name);
+            }
+        }
+
+        private void MCI(IS_MCI mci)
+        {
+            foreach (CompCar car in mci.Info)
+            {
+                try
+                {
+                    Data data = CNS[Get(car.PLID, "MCI")];
+                    data.pMCI = mci;
+                    data.CompCarFlags = car.Info;
+                    data.Lap = car.Lap;
+                    data.Position = car.Position;
+                    data.X = car.X;
+                    data.Y = car.Y;
+                    data.Z = car.Z;
+                    data.H = car.Heading;
+                    data.Angvel = car.AngVel;
+                    data.Direction = car.Direction;
+                    data.Speed = car.Speed;
+                }
+                catch
+                {
+                    LogError(MethodBase.GetCurrentMethod().Name);
+                }
+            }
+        }
+
+        private void MSO(IS_MSO mso)
+        {
+            try
+            {
+                Data data = CNS[mso.UCID];
+                data.pMSO = mso;
+                GetMsoData(mso);
+            }
+            catch
+            {
+                LogError(MethodBase.GetCurrentMethod().Name);
+            }
+        }
+
+        private void OBH(IS_OBH obh)
+        {
+            try
+            {
+            }
+            catch
+            {
+                LogError(MethodBase.GetCurrentMethod().Name);
+            }
+        }
+
+        private void PEN(IS_PEN pen)
+        {
+            try
+            {
+                Data data = CNS[Get(pen.PLID, "PEN")];
+                data.pPEN = pen;
+                data.Penalties = pen.NewPen;
+                data.Reason = pen.Reason;
+            }
+            catch
+            {
+                LogError(MethodBase.GetCurrentMethod().Name);
+            }
+        }
+
+        private void PIT(IS_PIT pit)
+        {
+            try
+            {
+                Data data = CNS[Get(pit.PLID, "PIT")];
+                data.pPIT = pit;
+                data.Status = STATUSES.PITSTOP;
+            }
+            catch
+            {
+                LogError(MethodBase.GetCurrentMethod().Name);
+            }
+        }
+
+        private void PLA(IS_PLA pla)
+        {
+            try
+            {
+                Data data = CNS[Get(pla.PLID, "PLA")];
+                data.pPLA = pla;
+                data.Status = STATUSES.PITLANE;
+            }
+            catch
+            {
+                LogError(MethodBase.GetCurrentMethod().Name);
+            }
+        }
+
+        private void PSF(IS_PSF psf)
+        {
+            try
+            {
+                Data data = CNS[Get(psf.PLID, "PSF")];
+                data.pPSF = psf;
+                data.Status = STATUSES.TRACK;
+            }
+            catch
+            {
+                LogError(MethodBase.GetCurrentMethod().Name);
+            }
+        }
+
+        private void STA(IS_STA sta)
+        {
+            try
+            {
+                SEP.NUMP = sta.NumP;
+                SEP.TRACKNAME = sta.Track;
+                SEP.WEATHER = sta.Weather;
+                SEP.WIND = sta.Wind;
+            }
+            catch
+            {
+                LogError(MethodBase.GetCurrentMethod().Name);
+            }
+        }
+
+        private void VTN(IS_VTN vtn)
+        {
+            try
+            {
+                Data data = CNS[vtn.UCID];
+                data.pVTN = vtn;
+                SEP.VOTEACTION = vtn.Action;
+            }
+            catch
+            {
+                LogError(MethodBase.GetCurrentMethod().Name);
+            }
+        }
     }
 }

@@ -101,8 +101,8 @@ namespace LfsHost
                 string line;
                 while ((line = reader.ReadLine()) != null)
                 {
-                    print(line);
                     lock (programs) { Answer(JsonNode.Parse(line), writer); }
+                    print(line);
                 }
             }
             catch (IOException) { }
@@ -153,6 +153,7 @@ namespace LfsHost
             JsonArray info = axm["Info"] as JsonArray ?? new JsonArray();
             switch ((string)axm["PMOAction"])
             {
+                case "PMO_LOADING_FILE":
                 case "PMO_ADD_OBJECTS":
                     objects.AddRange(info.Select(o => o.DeepClone()));
                     break;

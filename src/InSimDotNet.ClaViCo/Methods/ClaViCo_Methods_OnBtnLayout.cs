@@ -562,6 +562,15 @@ namespace ClaViCo
 		}
 
 		/// <summary>
+		/// Count the lines (objects) of a layout file.
+		/// </summary>
+		/// <param name="path">Layout file.</param>
+		private int FileCountLines(string path)
+		{
+			return File.ReadLines(path).Count();
+		}
+
+		/// <summary>
 		/// Load remove layout.
 		/// </summary>
 		public void LoadRemoveLayout()
