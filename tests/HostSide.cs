@@ -71,9 +71,10 @@ namespace Tests
             }
         }
 
+        /// <summary>What arrived since the mark, of that type (null: all).</summary>
         public List<JsonNode> Since(string type, Func<JsonNode, bool> match = null)
         {
-            lock (received) { return received.Skip(mark).Where(p => (string)p["Type"] == type && (match == null || match(p))).ToList(); }
+            lock (received) { return received.Skip(mark).Where(p => (type == null || (string)p["Type"] == type) && (match == null || match(p))).ToList(); }
         }
 
         /// <summary>A chat line shown to that connection (255: everybody) containing the text.</summary>

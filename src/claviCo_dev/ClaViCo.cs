@@ -540,7 +540,7 @@ namespace ClaViCo
 				
 				case 10:
 
-					var FileName = "layouts\\" + Methods.TrackNameShort(SEP.TRACKNAME) + "_" + E.BttText.TrimColors() + ".txt";
+					var FileName = "layouts/" + Methods.TrackNameShort(SEP.TRACKNAME) + "_" + E.BttText.TrimColors() + ".txt";
 					if (!IsInLayoutsFolder(FileName))
 					{
 						Mtc(E.UCID, $"Operation not allowed");
@@ -562,8 +562,8 @@ namespace ClaViCo
 					break;
 				case 107:
 					
-					string OLD = "layouts\\" + Methods.TrackNameShort(SEP.TRACKNAME) + "_" + E.SelectedLayout + ".txt";
-					string NEW = "layouts\\" + Methods.TrackNameShort(SEP.TRACKNAME) + "_" + E.BttText + ".txt";
+					string OLD = "layouts/" + Methods.TrackNameShort(SEP.TRACKNAME) + "_" + E.SelectedLayout + ".txt";
+					string NEW = "layouts/" + Methods.TrackNameShort(SEP.TRACKNAME) + "_" + E.BttText + ".txt";
 
 					if(IsInLayoutsFolder(OLD) && IsInLayoutsFolder(NEW) && File.Exists(OLD) && !File.Exists(NEW))
 						{

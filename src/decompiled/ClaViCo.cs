@@ -223,7 +223,7 @@ namespace ClaViCo
                             groupExists = true;
                         }
                     }
-                    path = "patterns\\" + group + "_" + patternName + ".txt";
+                    path = "patterns/" + group + "_" + patternName + ".txt";
                     if (!IsInsideFolder("patterns", path))
                     {
                         Mtc(data.UCID, "Syntax error");

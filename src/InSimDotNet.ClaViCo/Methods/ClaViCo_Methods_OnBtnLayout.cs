@@ -110,7 +110,7 @@ namespace ClaViCo
 							RemoveLayout(Conn.UCID, Conn.SelectedLayout);
 							break;
 						case 108:
-							var path = "layouts\\" + InSimDotNet.ClaViCo.Methods.TrackNameShort(SEP.TRACKNAME) + "_"
+							var path = "layouts/" + InSimDotNet.ClaViCo.Methods.TrackNameShort(SEP.TRACKNAME) + "_"
 							           + Conn.SelectedLayout + ".txt";
 							File.Delete(path);
 							for (byte i = 100; i < 240; i++)
@@ -425,7 +425,7 @@ namespace ClaViCo
 
 				if (!AUP.LAYOUTSLOADED.Contains(layout))
 				{
-					string file = "layouts\\" + InSimDotNet.ClaViCo.Methods.TrackNameShort(SEP.TRACKNAME) + "_" + layout + ".txt";
+					string file = "layouts/" + InSimDotNet.ClaViCo.Methods.TrackNameShort(SEP.TRACKNAME) + "_" + layout + ".txt";
 					if (File.Exists(file))
 					{
 						AUP.LAYOUT.ACTION = 1;
@@ -465,7 +465,7 @@ namespace ClaViCo
 
 				if (AUP.LAYOUTSLOADED.Contains(layout))
 				{
-					string file = "layouts\\" + InSimDotNet.ClaViCo.Methods.TrackNameShort(SEP.TRACKNAME) + "_" + layout + ".txt";
+					string file = "layouts/" + InSimDotNet.ClaViCo.Methods.TrackNameShort(SEP.TRACKNAME) + "_" + layout + ".txt";
 					if (File.Exists(file))
 					{
 						AUP.LAYOUT.ACTION = 2;
