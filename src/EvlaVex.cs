@@ -888,7 +888,7 @@ namespace EvlaVex
                 RealClient.objZ = RealClient.axmZ;
                 RealClient.objH = RealClient.axmH;
 
-                if (RealClient.PatternArrayX.Count == 0)
+                if (RealClient.ObjectArrayX.Count == 0)
                 {
                     RealClient.ObjectArrayX.Add(0);
                     RealClient.ObjectArrayY.Add(0);
@@ -1606,7 +1606,7 @@ namespace EvlaVex
                     }
                     break;
                 case 151: // Del
-                    if (RealClient.AutocrossObjectsAdded >= 0)
+                    if (RealClient.AutocrossObjectsAdded > 0)
                     {
                         LogObject(0, RealClient.objX, RealClient.objY, RealClient.objZ, RealClient.objH, RealClient.objIndex, RealClient.objFlag, RealClient.UniqueID);
                     }

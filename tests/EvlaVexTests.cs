@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.Json.Nodes;
 using Xunit;
 
 namespace Tests
@@ -20,6 +21,139 @@ namespace Tests
             HostSide host = Start();
             Assert.Equal("secret", (string)host.WaitFor("IS_ISI")["Admin"]);
             Assert.Equal(new[] { "TINY_NCN", "TINY_NPL" }, host.WaitFor("IS_TINY", 2).Select(p => (string)p["SubT"]));
+        }
+
+        /// <summary>Player 1 (PLID 3) in a car at X 100 m, Y 50 m, Z 2 m, the editor open.</summary>
+        static HostSide Editor()
+        {
+            HostSide host = Start();
+            host.Join(1, true);
+            host.Send(new { Type = "IS_NPL", UCID = 1, PLID = 3, PName = "Player1", CName = "XRT", Plate = "1", NumP = 1 });
+            host.Send(new { Type = "IS_MCI", Info = new[] { new { PLID = 3, X = 100 * 65536, Y = 50 * 65536, Z = 2 * 65536, Heading = 16384 } } });
+            host.Chat(1, "build");
+            host.Button(1, 239);
+            return host;
+        }
+
+        static JsonNode Sent(HostSide host, string action) => host.WaitFor("IS_AXM", p => (string)p["PMOAction"] == action)["Info"][0];
+
+        [Fact]
+        public void JoinGetsTheHintAndTheEditorShowsTheCar()
+        {
+            HostSide host = Start();
+            host.Join(1, false);
+            host.Message(1, "› Do ^3shift + i ^8to open/close the editor");
+            host.Send(new { Type = "IS_NPL", UCID = 1, PLID = 3, PName = "Player1", CName = "XRT", Plate = "1", NumP = 1 });
+            host.Chat(1, "build");
+            host.Button(1, 239);
+            host.Send(new { Type = "IS_MCI", Info = new[] { new { PLID = 3, X = 100 * 65536, Y = 50 * 65536, Z = 2 * 65536, Heading = 16384 } } });
+            host.Button(1, 142, "^01600");
+            host.Button(1, 143, "^0800");
+            host.Button(1, 144, "^08");
+            host.Button(1, 145, "^00");
+        }
+
+        [Fact]
+        public void ChatOpensAndClosesTheEditorClearsTheLayoutAndReconnects()
+        {
+            HostSide host = Start();
+            host.Join(1, true);
+            host.Chat(1, "build");
+            foreach (byte id in new byte[] { 1, 7, 91, 92, 93, 150, 151, 239 }) host.Button(1, id);
+            host.Chat(1, "build");
+            host.WaitFor("IS_BFN", p => (int)p["ClickID"] == 239);
+            host.Mark();
+            host.Chat(1, "build");
+            host.Button(1, 239);
+            host.Click(1, 239);
+            host.WaitFor("IS_BFN", p => (int)p["ClickID"] == 239);
+            host.Chat(1, "!axclear");
+            host.WaitFor("IS_MST", p => (string)p["Msg"] == "/axclear");
+
+            host.Mark();
+            host.Chat(1, "reinit");
+            Assert.Equal(240, host.WaitFor("IS_BFN", 240).Select(p => (int)p["ClickID"]).Distinct().Count());
+            host.WaitFor("IS_ISI");
+            host.WaitFor("IS_MST", p => (string)p["Msg"] == "/msg ^8EvlaVex InSim Connected");
+        }
+
+        [Fact]
+        public void AddPlacesTheChosenObjectBesideTheCarAndDelTakesItAway()
+        {
+            HostSide host = Editor();
+            host.Click(1, 3);
+            host.Click(1, 11);
+            host.Click(1, 150);
+            JsonNode cone = Sent(host, "PMO_ADD_OBJECTS");
+            Assert.Equal((1606, 800, 8, 20), ((int)cone["X"], (int)cone["Y"], (int)cone["Zchar"], (int)cone["Index"]));
+            host.Button(1, 159, "^71/50");
+            host.Click(1, 151);
+            Assert.True(JsonNode.DeepEquals(cone, Sent(host, "PMO_DEL_OBJECTS")));
+            host.Button(1, 159, "^70/50");
+
+            host.Mark();
+            host.Click(1, 151);
+            host.Message(1, "^7Error. You can't Delete any Objects because you haven't Added any yet.");
+            Assert.Empty(host.Since("IS_AXM"));
+            Assert.Empty(host.Since("IS_BTN", p => (int)p["ClickID"] == 159));
+
+            for (int i = 0; i < 51; i++) host.Click(1, 150);
+            host.Message(1, "^7Error. You can't add more Objects. Maximum reached (^350^7).");
+            Assert.Equal(50, host.Since("IS_AXM").Count);
+        }
+
+        [Fact]
+        public void DelAfterReopeningTheEditorTakesTheLastObject()
+        {
+            HostSide host = Editor();
+            host.Click(1, 3);
+            host.Click(1, 11);
+            host.Click(1, 150);
+            host.Button(1, 159, "^71/50");
+            host.Chat(1, "build");
+            host.WaitFor("IS_BFN", p => (int)p["ClickID"] == 239);
+            host.Send(new { Type = "IS_MCI", Info = new[] { new { PLID = 3, X = 200 * 65536, Y = 50 * 65536, Z = 2 * 65536, Heading = 16384 } } });
+            host.Mark();
+            host.Chat(1, "build");
+            host.Button(1, 239);
+            host.Click(1, 150);
+            host.Button(1, 159, "^72/50");
+            host.Click(1, 151);
+            host.Click(1, 151);
+            Assert.Equal(new[] { 3206, 1606 }, host.WaitFor("IS_AXM", 2, p => (string)p["PMOAction"] == "PMO_DEL_OBJECTS").Select(p => (int)p["Info"][0]["X"]));
+        }
+
+        [Fact]
+        public void PatternsAreAddedWithTheirTypedValuesAndDeletedAtOnce()
+        {
+            HostSide host = Editor();
+            host.Click(1, 3);
+            host.Click(1, 11);
+            host.Click(1, 1);
+            host.Click(1, 11);
+            host.TypeIn(1, 32, "5");
+            host.Button(1, 32, "^0Objects: 5");
+            host.Mark();
+            host.Click(1, 41);
+            Assert.Equal(new[] { 1600, 1590, 1580, 1570, 1560 }, host.WaitFor("IS_AXM", 5).Select(p => (int)p["Info"][0]["X"]));
+
+            host.Click(1, 13);
+            host.TypeIn(1, 32, "2");
+            host.Button(1, 33, "^0Objects: 8");
+            host.Mark();
+            host.Click(1, 41);
+            host.WaitFor("IS_AXM", 8);
+            host.Click(1, 14);
+            host.TypeIn(1, 31, "90");
+            host.Button(1, 34, "^0Objects: 4");
+            host.Mark();
+            host.Click(1, 41);
+            Assert.All(host.WaitFor("IS_AXM", 4), p => Assert.Equal(127, (int)p["Info"][0]["Zchar"]));
+
+            host.Mark();
+            host.Click(1, 42);
+            host.Message(1, "^7All 17 PatternObjects were deleted.");
+            Assert.Equal(17, host.Since("IS_AXM", p => (string)p["PMOAction"] == "PMO_DEL_OBJECTS").Count);
         }
     }
 }
