@@ -87,5 +87,26 @@ namespace Tests
             host.Chat(1, "!load Track2");
             host.Message(1, "Layout not found.");
         }
+
+        [Fact]
+        public void LayoutsWindowSortsAndScrolls()
+        {
+            HostSide host = Start(before: () =>
+            {
+                Directory.CreateDirectory("layouts");
+                foreach (int i in new[] { 20, 3, 0, 24, 7, 11, 1, 2, 4, 5, 6, 8, 9, 10, 12, 13, 14, 15, 16, 17, 18, 19, 21, 22, 23 })
+                    File.WriteAllLines("layouts/BL1_L" + i.ToString("00") + ".txt", Enumerable.Repeat("X1 Y2 Z0 H0 I20 F0", i));
+            });
+            host.Join(1, true);
+            host.Chat(1, "!l");
+            host.Button(1, 116, "^0L00");
+            host.Button(1, 119, "^0L01");
+            host.Mark();
+            host.Click(1, 112, "ISB_RMB");
+            host.Button(1, 116, "^0L05");
+            host.Click(1, 104);
+            host.Button(1, 116, "^0L19");
+            host.Button(1, 117, "^019");
+        }
     }
 }

@@ -35,7 +35,7 @@ namespace ClaViCo
 				ButtonStyles flag = default(ButtonStyles);
 				var dirPlusNames = new List<string[]>();
 
-				foreach (var fileSearch in System.IO.Directory.GetFiles(Directory_Layouts))
+				foreach (var fileSearch in System.IO.Directory.GetFiles(Directory_Layouts).OrderBy(f => f))
 				{
 					string dir = fileSearch;
 					if (Path.GetFileNameWithoutExtension(dir).StartsWith(InSimDotNet.ClaViCo.Methods.TrackNameShort(SEP.TRACKNAME)))
