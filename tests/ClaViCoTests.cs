@@ -106,6 +106,7 @@ namespace Tests
             host.Chat(2, "!help");
             host.Message(2, "!reinit");
             Assert.Empty(host.Since("IS_MTC", p => (int)p["UCID"] == 1));
+            Assert.Matches(@"^\d\d/\d\d/\d{4} \d\d:\d\d:\d\d MSO$", File.ReadAllLines("errors.txt").Single());
         }
 
         [Fact]

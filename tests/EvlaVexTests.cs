@@ -29,10 +29,20 @@ namespace Tests
             HostSide host = Start();
             host.Join(1, true);
             host.Send(new { Type = "IS_NPL", UCID = 1, PLID = 3, PName = "Player1", CName = "XRT", Plate = "1", NumP = 1 });
-            host.Send(new { Type = "IS_MCI", Info = new[] { new { PLID = 3, X = 100 * 65536, Y = 50 * 65536, Z = 2 * 65536, Heading = 16384 } } });
+            Car(host, 100);
             host.Chat(1, "build");
             host.Button(1, 239);
             return host;
+        }
+
+        /// <summary>Player 1's car at X metres, Y 50 m, Z 2 m, heading 16384.</summary>
+        static void Car(HostSide host, int x) => host.Send(new { Type = "IS_MCI", Info = new[] { new { PLID = 3, X = x * 65536, Y = 50 * 65536, Z = 2 * 65536, Heading = 16384 } } });
+
+        /// <summary>Chooses the red cone (cones menu 3, its first object 11).</summary>
+        static void ChooseCone(HostSide host)
+        {
+            host.Click(1, 3);
+            host.Click(1, 11);
         }
 
         static JsonNode Sent(HostSide host, string action) => host.WaitFor("IS_AXM", p => (string)p["PMOAction"] == action)["Info"][0];
@@ -46,7 +56,7 @@ namespace Tests
             host.Send(new { Type = "IS_NPL", UCID = 1, PLID = 3, PName = "Player1", CName = "XRT", Plate = "1", NumP = 1 });
             host.Chat(1, "build");
             host.Button(1, 239);
-            host.Send(new { Type = "IS_MCI", Info = new[] { new { PLID = 3, X = 100 * 65536, Y = 50 * 65536, Z = 2 * 65536, Heading = 16384 } } });
+            Car(host, 100);
             host.Button(1, 142, "^01600");
             host.Button(1, 143, "^0800");
             host.Button(1, 144, "^08");
@@ -81,8 +91,7 @@ namespace Tests
         public void AddPlacesTheChosenObjectBesideTheCarAndDelTakesItAway()
         {
             HostSide host = Editor();
-            host.Click(1, 3);
-            host.Click(1, 11);
+            ChooseCone(host);
             host.Click(1, 150);
             JsonNode cone = Sent(host, "PMO_ADD_OBJECTS");
             Assert.Equal((1606, 800, 8, 20), ((int)cone["X"], (int)cone["Y"], (int)cone["Zchar"], (int)cone["Index"]));
@@ -106,13 +115,12 @@ namespace Tests
         public void DelAfterReopeningTheEditorTakesTheLastObject()
         {
             HostSide host = Editor();
-            host.Click(1, 3);
-            host.Click(1, 11);
+            ChooseCone(host);
             host.Click(1, 150);
             host.Button(1, 159, "^71/50");
             host.Chat(1, "build");
             host.WaitFor("IS_BFN", p => (int)p["ClickID"] == 239);
-            host.Send(new { Type = "IS_MCI", Info = new[] { new { PLID = 3, X = 200 * 65536, Y = 50 * 65536, Z = 2 * 65536, Heading = 16384 } } });
+            Car(host, 200);
             host.Mark();
             host.Chat(1, "build");
             host.Button(1, 239);
@@ -127,8 +135,7 @@ namespace Tests
         public void PatternsAreAddedWithTheirTypedValuesAndDeletedAtOnce()
         {
             HostSide host = Editor();
-            host.Click(1, 3);
-            host.Click(1, 11);
+            ChooseCone(host);
             host.Click(1, 1);
             host.Click(1, 11);
             host.TypeIn(1, 32, "5");
