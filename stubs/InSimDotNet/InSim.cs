@@ -40,7 +40,7 @@ namespace InSimDotNet
 
     public class InSim
     {
-        public static readonly JsonSerializerOptions Json = new JsonSerializerOptions { Converters = { new JsonStringEnumConverter() }, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+        static readonly JsonSerializerOptions Json = new JsonSerializerOptions { Converters = { new JsonStringEnumConverter() }, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
         readonly List<KeyValuePair<Delegate, Action<InSim, Packet>>> handlers = new List<KeyValuePair<Delegate, Action<InSim, Packet>>>();
         TcpClient client;
@@ -116,7 +116,7 @@ namespace InSimDotNet
             InSimError?.Invoke(this, new InSimErrorEventArgs { Exception = e });
         }
 
-        public static Packet Parse(string line)
+        static Packet Parse(string line)
         {
             string type = JsonDocument.Parse(line).RootElement.GetProperty("Type").GetString();
             Type packetType = typeof(Packet).Assembly.GetType("InSimDotNet.Packets." + type) ?? throw new InvalidDataException("Unknown packet: " + line);
