@@ -502,7 +502,7 @@ namespace EvlaVex
                     Connections[PlayerArrayNum].axmX = (short)(mci.Info[i].X / 4096);
                     Connections[PlayerArrayNum].axmY = (short)(mci.Info[i].Y / 4096);
                     Connections[PlayerArrayNum].axmZ = (short)(mci.Info[i].Z / 16384);
-                    Connections[PlayerArrayNum].axmH = (byte)mci.Info[i].Heading;
+                    Connections[PlayerArrayNum].axmH = (byte)(mci.Info[i].Heading / 256);
 
                 }
                 catch
@@ -1825,6 +1825,30 @@ namespace EvlaVex
                             case 24: // Marker U R
                                 RealClient.objIndex = 77;
                                 break;
+                            case 25: // Marker 25
+                                RealClient.objIndex = 84;
+                                break;
+                            case 26: // Marker 50
+                                RealClient.objIndex = 85;
+                                break;
+                            case 27: // Marker 75
+                                RealClient.objIndex = 86;
+                                break;
+                            case 28: // Marker 100
+                                RealClient.objIndex = 87;
+                                break;
+                            case 29: // Marker 125
+                                RealClient.objIndex = 88;
+                                break;
+                            case 30: // Marker 150
+                                RealClient.objIndex = 89;
+                                break;
+                            case 31: // Marker 200
+                                RealClient.objIndex = 90;
+                                break;
+                            case 32: // Marker 250
+                                RealClient.objIndex = 91;
+                                break;
                         }
                         RealClient.ObjectW = GetObjWidth(RealClient.objIndex);
                         RealClient.ObjectL = GetObjLength(RealClient.objIndex);
@@ -1908,6 +1932,7 @@ namespace EvlaVex
                         switch (clickid)
                         {
                             case 11:
+                                RealClient.objIndex = 255;
                                 RealClient.objFlagnr = 1;
                                 break;
                             case 12: // Marshall Object
@@ -1932,6 +1957,7 @@ namespace EvlaVex
                                 break;
                             case 16: // Start Position
                                 RealClient.objFlagnr = 6;
+                                RealClient.objIndex = 0;
                                 break;
                             case 17: // Finish 
                                 RealClient.objFlagnr = 7;
@@ -3625,7 +3651,7 @@ namespace EvlaVex
                             {
                                 case 6:
                                     insim.Send(new IS_MTC { UCID = RealClient.UniqueID, Msg = "^7Route Checkers & Start Position cannot be added at the moment." });
-                                    break;
+                                    return;
                                 case 7:
                                     RealClient.objFlag = Convert.ToByte(0x4 | RealClient.objFlag | 0x80);
                                     break;
@@ -3647,7 +3673,7 @@ namespace EvlaVex
                             {
                                 case 1:
                                     insim.Send(new IS_MTC { UCID = RealClient.UniqueID, Msg = "^7Route Checkers & Start Position cannot be added at the moment." });
-                                    break;
+                                    return;
                                 case 2: // 4
                                     RealClient.objFlag = Convert.ToByte(0x4 | RealClient.objFlag | 0x80);
                                     break;

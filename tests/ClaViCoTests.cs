@@ -270,9 +270,14 @@ namespace Tests
 
             host.Click(1, 87);
             host.Mark();
+            Layout(host, "PMO_LOADING_FILE", 1, 10, 0, 128);
             Layout(host, "PMO_LOADING_FILE", 3, 0, 20, 0, 1);
-            host.Button(1, 89, "^2Add ^8(3)");
+            host.Button(1, 89, "^2Add ^8(4)");
             host.WaitFor("IS_BTN", p => (int)p["ClickID"] == 87 && ((string)p["BStyle"]).StartsWith("ISB_C1"));
+            host.Click(1, 7);
+            host.Click(1, 11);
+            host.Click(1, 89);
+            host.Message(1, "Not possible : START_POSITION has already been added");
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -60,7 +61,7 @@ namespace Tests
             host.Button(1, 142, "^01600");
             host.Button(1, 143, "^0800");
             host.Button(1, 144, "^08");
-            host.Button(1, 145, "^00");
+            host.Button(1, 145, "^064");
         }
 
         [Fact]
@@ -94,7 +95,7 @@ namespace Tests
             ChooseCone(host);
             host.Click(1, 150);
             JsonNode cone = Sent(host, "PMO_ADD_OBJECTS");
-            Assert.Equal((1606, 800, 8, 20), ((int)cone["X"], (int)cone["Y"], (int)cone["Zchar"], (int)cone["Index"]));
+            Assert.Equal((1600, 806, 8, 64, 20), ((int)cone["X"], (int)cone["Y"], (int)cone["Zchar"], (int)cone["Heading"], (int)cone["Index"]));
             host.Button(1, 159, "^71/50");
             host.Click(1, 151);
             Assert.True(JsonNode.DeepEquals(cone, Sent(host, "PMO_DEL_OBJECTS")));
@@ -103,12 +104,19 @@ namespace Tests
             host.Mark();
             host.Click(1, 151);
             host.Message(1, "^7Error. You can't Delete any Objects because you haven't Added any yet.");
+            host.Click(1, 7);
+            host.Click(1, 16);
+            host.Click(1, 150);
+            host.Message(1, "^7Route Checkers & Start Position cannot be added at the moment.");
             Assert.Empty(host.Since("IS_AXM"));
             Assert.Empty(host.Since("IS_BTN", p => (int)p["ClickID"] == 159));
 
+            host.Click(1, 5);
+            host.Click(1, 25);
             for (int i = 0; i < 51; i++) host.Click(1, 150);
             host.Message(1, "^7Error. You can't add more Objects. Maximum reached (^350^7).");
-            Assert.Equal(50, host.Since("IS_AXM").Count);
+            List<JsonNode> added = host.Since("IS_AXM");
+            Assert.Equal((50, 84), (added.Count, (int)added[0]["Info"][0]["Index"]));
         }
 
         [Fact]
@@ -128,7 +136,7 @@ namespace Tests
             host.Button(1, 159, "^72/50");
             host.Click(1, 151);
             host.Click(1, 151);
-            Assert.Equal(new[] { 3206, 1606 }, host.WaitFor("IS_AXM", 2, p => (string)p["PMOAction"] == "PMO_DEL_OBJECTS").Select(p => (int)p["Info"][0]["X"]));
+            Assert.Equal(new[] { 3200, 1600 }, host.WaitFor("IS_AXM", 2, p => (string)p["PMOAction"] == "PMO_DEL_OBJECTS").Select(p => (int)p["Info"][0]["X"]));
         }
 
         [Fact]
@@ -142,7 +150,7 @@ namespace Tests
             host.Button(1, 32, "^0Objects: 5");
             host.Mark();
             host.Click(1, 41);
-            Assert.Equal(new[] { 1600, 1590, 1580, 1570, 1560 }, host.WaitFor("IS_AXM", 5).Select(p => (int)p["Info"][0]["X"]));
+            Assert.Equal(new[] { 800, 790, 780, 770, 760 }, host.WaitFor("IS_AXM", 5).Select(p => (int)p["Info"][0]["Y"]));
 
             host.Click(1, 13);
             host.TypeIn(1, 32, "2");

@@ -395,6 +395,7 @@ namespace ClaViCo
                 string message = string.Empty;
                 switch (af)
                 {
+                    case ActionFlags.PMO_LOADING_FILE:
                     case ActionFlags.PMO_ADD_OBJECTS:
                         AUP.STARTPOSITION.Info.Add(oi);
                         message = "^2START POSITION ADDED";
