@@ -557,7 +557,7 @@ namespace EvlaVex
 
                     Autocross(Player.UniqueID);
                 }
-                else if (mso.Msg.Contains("reinit"))
+                else if (mso.Msg.Contains("reinit") && Player.IsAdmin)
                 {
                     for (byte clicker = 0; clicker < 240; clicker++)
                     {
@@ -569,9 +569,10 @@ namespace EvlaVex
                     }
 
                     insim.Send("/msg ^1NOTE: ^8InSim Reinitialising.");
+                    insim.Disconnect();
                     Program Program = new Program();
                 }
-                else if (mso.Msg.Contains("!axclear"))
+                else if (mso.Msg.Contains("!axclear") && Player.IsAdmin)
                 {
                     insim.Send("/axclear");
                 }
@@ -587,6 +588,7 @@ namespace EvlaVex
         public static void Main()
         {
             Program Program = new Program();
+            Console.ReadKey();
         }
 
         sbyte CartesianIndexA = 1; // for Width/Length -> X / Y
@@ -644,8 +646,6 @@ namespace EvlaVex
             insim.Send(new IS_TINY { ReqI = 255, SubT = TinyType.TINY_NPL }); // player join request
             Console.WriteLine("EvlaVex AutocrossPlugin V1.0.2.1 Connected");
             insim.Send("/msg ^8EvlaVex InSim Connected");
-
-            Console.ReadKey();
         }
         #region InSim Functions (Removes From List / New Connection)
         // Remove player from Sent / Received Lists
@@ -671,7 +671,7 @@ namespace EvlaVex
                     return i;
                 }
             }
-            return 0;
+            return -1;
         }
         public int GetPlid(int PLID)
         {
@@ -682,7 +682,7 @@ namespace EvlaVex
                     return i;
                 }
             }
-            return 0;
+            return -1;
         }
         #endregion
         #region Plugins
@@ -3480,6 +3480,7 @@ namespace EvlaVex
                     #endregion
                     #region Square
                     case 3: // Square
+                        RealClient.PatternObjectsToAdd = 0;
                         for (int i = 0; i < (RealClient.SquareSide*4); i++)
                         {
                             if (RealClient.PatternObjectsToAdd < RealClient.SquareSide+1)

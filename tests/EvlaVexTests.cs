@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Threading;
 using Xunit;
 
 namespace Tests
@@ -62,6 +63,9 @@ namespace Tests
             host.Button(1, 143, "^0800");
             host.Button(1, 144, "^08");
             host.Button(1, 145, "^064");
+            host.Send(new { Type = "IS_PLL", PLID = 9 });
+            Car(host, 200);
+            host.Button(1, 142, "^03200");
         }
 
         [Fact]
@@ -74,8 +78,12 @@ namespace Tests
             host.Chat(1, "build");
             host.WaitFor("IS_BFN", p => (int)p["ClickID"] == 239);
             host.Mark();
+            host.Join(2, false);
+            host.Chat(2, "!axclear");
+            host.Chat(2, "reinit");
             host.Chat(1, "build");
             host.Button(1, 239);
+            Assert.Empty(host.Since("IS_MST"));
             host.Click(1, 239);
             host.WaitFor("IS_BFN", p => (int)p["ClickID"] == 239);
             host.Chat(1, "!axclear");
@@ -86,6 +94,11 @@ namespace Tests
             Assert.Equal(240, host.WaitFor("IS_BFN", 240).Select(p => (int)p["ClickID"]).Distinct().Count());
             host.WaitFor("IS_ISI");
             host.WaitFor("IS_MST", p => (string)p["Msg"] == "/msg ^8EvlaVex InSim Connected");
+            host.Mark();
+            host.Chat(1, "!axclear");
+            host.WaitFor("IS_MST", p => (string)p["Msg"] == "/axclear");
+            Thread.Sleep(500);
+            Assert.Single(host.Since("IS_MST", p => (string)p["Msg"] == "/axclear"));
         }
 
         [Fact]
@@ -152,12 +165,15 @@ namespace Tests
             host.Click(1, 41);
             Assert.Equal(new[] { 800, 790, 780, 770, 760 }, host.WaitFor("IS_AXM", 5).Select(p => (int)p["Info"][0]["Y"]));
 
+            host.Click(1, 11);
+            host.TypeIn(1, 32, "3");
             host.Click(1, 13);
             host.TypeIn(1, 32, "2");
             host.Button(1, 33, "^0Objects: 8");
             host.Mark();
             host.Click(1, 41);
-            host.WaitFor("IS_AXM", 8);
+            Assert.Equal(new[] { (1610, 750), (1620, 750), (1630, 750), (1630, 760), (1630, 770), (1620, 770), (1610, 770), (1610, 760) },
+                host.WaitFor("IS_AXM", 8).Select(p => ((int)p["Info"][0]["X"], (int)p["Info"][0]["Y"])));
             host.Click(1, 14);
             host.TypeIn(1, 31, "90");
             host.Button(1, 34, "^0Objects: 4");
