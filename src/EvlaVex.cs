@@ -239,40 +239,40 @@ namespace EvlaVex
 
         List<clsConnection> Connections = new List<clsConnection>();
         #endregion
-        private void NewCoNnection(InSim insim, IS_NCN ncn)
+        private void NewConnection(InSim insim, IS_NCN ncn)
         {
             if (ncn.UCID == 0) return; // no need to create other conn. state for server itself
-            bool checkchecksum = false;
-            foreach (var thinggy in Connections)
+            bool exists = false;
+            foreach (var Conn in Connections)
             {
-                if (thinggy.UniqueID == ncn.UCID)
+                if (Conn.UniqueID == ncn.UCID)
                 {
-                    checkchecksum = true;
+                    exists = true;
                 }
             }
-            if (!checkchecksum) //this is done to prevent creating 2 conn states one for CNN PKT and one for NCN PKT
+            if (!exists) //this is done to prevent creating 2 conn states one for CNN PKT and one for NCN PKT
             {
                 try
                 {
-                    clsConnection thingy = new clsConnection();
-                    thingy.UniqueID = ncn.UCID;
-                    thingy.Username = ncn.UName;
-                    thingy.Playername = ncn.PName;
+                    clsConnection NewConn = new clsConnection();
+                    NewConn.UniqueID = ncn.UCID;
+                    NewConn.Username = ncn.UName;
+                    NewConn.Playername = ncn.PName;
 
                     if (ncn.Admin == true)
                     {
-                        thingy.IsAdmin = true;
+                        NewConn.IsAdmin = true;
                     }
                     TotalConnections = ncn.Total;
-                    thingy.IsRemote = ncn.Remote;
-                    Connections.Add(thingy);
+                    NewConn.IsRemote = ncn.Remote;
+                    Connections.Add(NewConn);
                 }
                 catch
                 {
-                    clsConnection thingy = new clsConnection();
-                    thingy.Playername = ncn.PName;
-                    thingy.Username = ncn.UName;
-                    Connections.Add(thingy);
+                    clsConnection NewConn = new clsConnection();
+                    NewConn.Playername = ncn.PName;
+                    NewConn.Username = ncn.UName;
+                    Connections.Add(NewConn);
                     Console.WriteLine("Checksum0: NOT OK");
                 }
             }
@@ -290,7 +290,7 @@ namespace EvlaVex
                 Console.WriteLine("IS_NCN");
             }
         }
-        private void PLayerLeaves(InSim insim, IS_PLL pll)
+        private void PlayerLeaves(InSim insim, IS_PLL pll)
         {
             clsConnection Player = Connections[GetPlid(pll.PLID)];
 
@@ -304,7 +304,7 @@ namespace EvlaVex
             }
         }
 
-        private void NewPLayer(InSim insim, IS_NPL npl)
+        private void NewPlayer(InSim insim, IS_NPL npl)
         {
             clsConnection Player = Connections[GetUcid(npl.UCID)];
 
@@ -380,7 +380,7 @@ namespace EvlaVex
             }
         }
 
-        private void CoNnectionLeft(InSim insim, IS_CNL cnl)
+        private void ConnectionLeft(InSim insim, IS_CNL cnl)
         {
             clsConnection Player = Connections[GetUcid(cnl.UCID)];
 
@@ -546,7 +546,7 @@ namespace EvlaVex
             }
         }
         #endregion
-        private void MeSsageOut(InSim insim, IS_MSO mso)
+        private void MessageOut(InSim insim, IS_MSO mso)
         {
             try
             {
@@ -597,16 +597,16 @@ namespace EvlaVex
         {
             // Binding packets to their methods
             #region Binding_Packets
-            insim.Bind<IS_NCN>(NewCoNnection);
-            insim.Bind<IS_NPL>(NewPLayer);
-            insim.Bind<IS_PLL>(PLayerLeaves);
-            insim.Bind<IS_CNL>(CoNnectionLeft);
+            insim.Bind<IS_NCN>(NewConnection);
+            insim.Bind<IS_NPL>(NewPlayer);
+            insim.Bind<IS_PLL>(PlayerLeaves);
+            insim.Bind<IS_CNL>(ConnectionLeft);
             insim.Bind<IS_AXM>(AutoXMultiple);
             insim.Bind<IS_BFN>(HideShowButtons);
             insim.Bind<IS_BTC>(ButtonClicked);
             insim.Bind<IS_BTT>(BttButton);
             insim.Bind<IS_MCI>(MultiCarInfo);
-            insim.Bind<IS_MSO>(MeSsageOut);
+            insim.Bind<IS_MSO>(MessageOut);
             #endregion
 
             StreamReader SR = new StreamReader("settings.txt");
@@ -748,26 +748,26 @@ namespace EvlaVex
                     "Allign",
                     "Options"
                 };
-                int PressActionSelector = 0;
-                byte GrabCharActionSelector = 110;
-                byte GrabTopChartSelector = 20;
-                while (PressActionSelector < ObjectEditor.Length)
+                int Row = 0;
+                byte ButtonID = 110;
+                byte ButtonTop = 20;
+                while (Row < ObjectEditor.Length)
                 {
-                    if (PressActionSelector == 0)
+                    if (Row == 0)
                     {
                         insim.Send(new IS_BTN
                         {
                             ReqI = 255,
                             UCID = RealClient.UniqueID,
-                            ClickID = GrabCharActionSelector,
+                            ClickID = ButtonID,
                             TypeIn = 10,
                             Caption = "16 = 1 metre",
                             BStyle = CLICK | LIGHT,
-                            T = GrabTopChartSelector,
+                            T = ButtonTop,
                             L = 7,
                             W = 12,
                             H = 5,
-                            Text = "^0" + ObjectEditor[PressActionSelector]
+                            Text = "^0" + ObjectEditor[Row]
                         });
                     }
                     else
@@ -776,18 +776,18 @@ namespace EvlaVex
                         {
                             ReqI = 255,
                             UCID = RealClient.UniqueID,
-                            ClickID = GrabCharActionSelector,
+                            ClickID = ButtonID,
                             BStyle = LIGHT,
-                            T = GrabTopChartSelector,
+                            T = ButtonTop,
                             L = 7,
                             W = 12,
                             H = 5,
-                            Text = "^0" + ObjectEditor[PressActionSelector]
+                            Text = "^0" + ObjectEditor[Row]
                         });
                     }
-                    GrabCharActionSelector++;
-                    GrabTopChartSelector = (byte)(GrabTopChartSelector + 5);
-                    PressActionSelector++;
+                    ButtonID++;
+                    ButtonTop = (byte)(ButtonTop + 5);
+                    Row++;
                 }
                 // Object Editor Button
                 ObjectEditor = new[]
@@ -797,26 +797,26 @@ namespace EvlaVex
                     "^1-",  
                     "^1-"    
                 };
-                PressActionSelector = 0;
-                GrabCharActionSelector = 130;
-                GrabTopChartSelector = 25;
-                while (PressActionSelector < ObjectEditor.Length)
+                Row = 0;
+                ButtonID = 130;
+                ButtonTop = 25;
+                while (Row < ObjectEditor.Length)
                 {
                     insim.Send(new IS_BTN
                     {
                         ReqI = 255,
                         UCID = RealClient.UniqueID,
-                        ClickID = GrabCharActionSelector,
+                        ClickID = ButtonID,
                         BStyle = CLICK | LIGHT,
-                        T = GrabTopChartSelector,
+                        T = ButtonTop,
                         L = 19,
                         W = 6,
                         H = 5,
-                        Text = ObjectEditor[PressActionSelector]
+                        Text = ObjectEditor[Row]
                     });
-                    GrabCharActionSelector++;
-                    GrabTopChartSelector = (byte)(GrabTopChartSelector + 5);
-                    PressActionSelector++;
+                    ButtonID++;
+                    ButtonTop = (byte)(ButtonTop + 5);
+                    Row++;
                 }
                 ObjectEditor = new[]
                 {
@@ -825,26 +825,26 @@ namespace EvlaVex
                     "^2+", 
                     "^2+" 
                 };
-                PressActionSelector = 0;
-                GrabCharActionSelector = 134;
-                GrabTopChartSelector = 25;
-                while (PressActionSelector < ObjectEditor.Length)
+                Row = 0;
+                ButtonID = 134;
+                ButtonTop = 25;
+                while (Row < ObjectEditor.Length)
                 {
                     insim.Send(new IS_BTN
                     {
                         ReqI = 255,
                         UCID = RealClient.UniqueID,
-                        ClickID = GrabCharActionSelector,
+                        ClickID = ButtonID,
                         BStyle = CLICK | LIGHT,
-                        T = GrabTopChartSelector,
+                        T = ButtonTop,
                         L = 25,
                         W = 6,
                         H = 5,
-                        Text = ObjectEditor[PressActionSelector]
+                        Text = ObjectEditor[Row]
                     });
-                    GrabCharActionSelector++;
-                    GrabTopChartSelector = (byte)(GrabTopChartSelector + 5);
-                    PressActionSelector++;
+                    ButtonID++;
+                    ButtonTop = (byte)(ButtonTop + 5);
+                    Row++;
                 }
                 // Add/Delete Button
                 insim.Send(new IS_BTN
