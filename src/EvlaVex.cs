@@ -639,7 +639,7 @@ namespace EvlaVex
                 Admin = NewAdmin,
                 IName = "^3EvlaVex",
                 Flags = InSimFlags.ISF_MCI | InSimFlags.ISF_AXM_LOAD | InSimFlags.ISF_AXM_EDIT,
-                Interval = PatternObjectsMax,
+                Interval = 100,
                 Prefix = NewPrefix
             });
             insim.Send(new IS_TINY { ReqI = 255, SubT = TinyType.TINY_NCN }); // connection join request
@@ -1047,11 +1047,11 @@ namespace EvlaVex
                 case 6:
                 case 7:
                     RealClient.AutocrossMenu = (byte)(clickid - 1);
-                    RealClient.objFlag = (byte)0;
+                    RealClient.objFlag = 0;
 
                     string[] ObjectMenus = new[] { "patterns", "chalk", "cones", "tyres", "markers", "objects", "marshall" };
                     int grabi = 0;
-                    byte grabj = (byte)(1);
+                    byte grabj = 1;
                     byte grabk = 60;
                     for (; grabi < ObjectMenus.Length; grabi++)
                     {
@@ -1191,7 +1191,7 @@ namespace EvlaVex
                     if (RealClient.AutocrossMultiplier < 65)
                     {
                         grabi = 0;
-                        grabj = (byte)(120);
+                        grabj = 120;
                         grabk = 19;
                         byte grabl = 20;
                         for (; grabi < ObjectMenus.Length; grabi++)
@@ -1295,7 +1295,7 @@ namespace EvlaVex
                     RealClient.ObjectAlligner = (byte)(clickid - 100);
                     ObjectMenus = new[] { "WL", "WR", "LU", "LD" };
                     grabi = 0;
-                    grabj = (byte)(101);
+                    grabj = 101;
                     grabk = 19;
                     byte grablight = 50;
                     for (; grabi < ObjectMenus.Length; grabi++)
@@ -2208,12 +2208,10 @@ namespace EvlaVex
                     RealClient.ObjectL = short.Parse(RealClient.BttText);
                     break;
                 case 148: // Indexer
-                    short grabb = short.Parse(RealClient.BttText);
-                    RealClient.objZindexer = (short)(grabb);
+                    RealClient.objZindexer = short.Parse(RealClient.BttText);
                     break;
                 case 149: // Heading
-                    byte grabbb = byte.Parse(RealClient.BttText);
-                    RealClient.objHindexer = (byte)(grabbb);
+                    RealClient.objHindexer = byte.Parse(RealClient.BttText);
                     break;
             }
             switch (RealClient.Pattern) // Patterns Notes
@@ -3666,7 +3664,7 @@ namespace EvlaVex
                                     RealClient.objFlag = Convert.ToByte(0x7 | RealClient.objFlag | 0x80);
                                     break;
                             }
-                            RealClient.objY = (short)(RealClient.objY - AutocrossObjectsMax);
+                            RealClient.objY = (short)(RealClient.objY - 50);
                         }
                         else if (RealClient.objIndex == 255)
                         {
@@ -3688,7 +3686,7 @@ namespace EvlaVex
                                     RealClient.objFlag = Convert.ToByte(0x7 | RealClient.objFlag | 0x80);
                                     break;
                             }
-                            RealClient.objY = (short)(RealClient.objY - AutocrossObjectsMax);
+                            RealClient.objY = (short)(RealClient.objY - 50);
                         }
                         else //Regular Pckt
                         {
