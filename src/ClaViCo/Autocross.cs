@@ -124,7 +124,7 @@ namespace ClaViCo {
                 Id++;
                 Saturation = 2;
                 Trans = ButtonStyles.ISB_LIGHT | ButtonStyles.ISB_CLICK | ButtonStyles.ISB_C4;
-                if (CN.Objects.Info.Count >= 900 && CN.objI != 255) {
+                if (CN.Objects.Info.Count >= AUT_OBJECTS_MAX && CN.objI != 255) {
                     Saturation = 8;
                     Trans = ButtonStyles.ISB_LIGHT | ButtonStyles.ISB_C1 | ButtonStyles.ISB_C2 | ButtonStyles.ISB_C4;
                 } else if (CN.Objects.Info.Count >= 1020 && CN.objI == 255) {
@@ -209,11 +209,11 @@ namespace ClaViCo {
                 switch (type) {
                     case 0:
                         if (CN.objI == 255) {
-                            if (!(GetMarshallsTotal() + amount > 120)) {
+                            if (!(GetMarshallsTotal() + amount > AUT_MARSHALLS_MAX)) {
                                 B = true;
                             }
                         } else {
-                            if (!(GetObjectsTotal() + amount > 900)) {
+                            if (!(GetObjectsTotal() + amount > AUT_OBJECTS_MAX)) {
                                 B = true;
                             }
                         }
@@ -228,7 +228,7 @@ namespace ClaViCo {
                                 TotalRegularObjects++;
                             }
                         }
-                        if (GetMarshallsTotal() + TotalMarshalls <= 120 && GetObjectsTotal() + TotalRegularObjects <= 900) {
+                        if (GetMarshallsTotal() + TotalMarshalls <= AUT_MARSHALLS_MAX && GetObjectsTotal() + TotalRegularObjects <= AUT_OBJECTS_MAX) {
                             B = true;
                         }
                         break;
@@ -267,7 +267,7 @@ namespace ClaViCo {
         }
 
         public short GetObjectsLimit() {
-            short i = 900;
+            short i = AUT_OBJECTS_MAX;
             foreach (ObjectInfo item in AUP.OBJECTS.Info) {
                 if (item.Index == 255) {
                     i++;
@@ -277,11 +277,11 @@ namespace ClaViCo {
         }
 
         public short GetObjectsSpares() {
-            return (short)(900 - GetObjectsTotal());
+            return (short)(AUT_OBJECTS_MAX - GetObjectsTotal());
         }
 
         public short GetMarshallsSpares() {
-            return (short)(120 - GetMarshallsTotal());
+            return (short)(AUT_MARSHALLS_MAX - GetMarshallsTotal());
         }
 
         public INDEXFLAG GetIndexFlag(byte I, byte F) {

@@ -21,17 +21,17 @@ namespace ClaViCo
         const string LIBRARY    = "InSim.NET by DarkTimes";
         const string PROTOCOL   = "Scawen Roberts";
         //------------------------------------------------------------------------LECELS
-        const ButtonStyles DARK   = (ButtonStyles)(32 );
-        const ButtonStyles LIGHT  = (ButtonStyles)(16 );
-        const ButtonStyles CLICK  = (ButtonStyles)(8  );
-        const ButtonStyles C1     = (ButtonStyles)(1  );
-        const ButtonStyles C2     = (ButtonStyles)(2  );
-        const ButtonStyles C4     = (ButtonStyles)(4  );
-        const ButtonStyles C5     = (ButtonStyles)(5  );
-        const ButtonStyles C6     = (ButtonStyles)(6  );
-        const ButtonStyles C7     = (ButtonStyles)(7  );
-        const ButtonStyles LEFT   = (ButtonStyles)(64  );
-        const ButtonStyles RIGHT  = (ButtonStyles)(128  );
+        const ButtonStyles DARK   = ButtonStyles.ISB_DARK;
+        const ButtonStyles LIGHT  = ButtonStyles.ISB_LIGHT;
+        const ButtonStyles CLICK  = ButtonStyles.ISB_CLICK;
+        const ButtonStyles C1     = ButtonStyles.ISB_C1;
+        const ButtonStyles C2     = ButtonStyles.ISB_C2;
+        const ButtonStyles C4     = ButtonStyles.ISB_C4;
+        const ButtonStyles C5     = ButtonStyles.ISB_C1 | ButtonStyles.ISB_C4;
+        const ButtonStyles C6     = ButtonStyles.ISB_C2 | ButtonStyles.ISB_C4;
+        const ButtonStyles C7     = ButtonStyles.ISB_C1 | ButtonStyles.ISB_C2 | ButtonStyles.ISB_C4;
+        const ButtonStyles LEFT   = ButtonStyles.ISB_LEFT;
+        const ButtonStyles RIGHT  = ButtonStyles.ISB_RIGHT;
         //---------------------------------------
         const string File_Settings = "SETTINGS.txt";
         const string File_Errors   = "errors.txt";
@@ -677,7 +677,7 @@ namespace ClaViCo
                     case "spo":
                         SavePatternObjects(d.UCID);
                         break;
-                    case Directory_Layouts:case "l":
+                    case "layouts":case "l":
                         Layouts(d.UCID, 0);
                         break;
                     case "remove":

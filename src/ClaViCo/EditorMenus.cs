@@ -196,7 +196,7 @@ namespace ClaViCo
 
 		private static bool IsInLayoutsFolder(string path)
 		{
-			string folder = Path.GetFullPath("layouts").TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+			string folder = Path.GetFullPath(Directory_Layouts).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
 			return string.Equals(Path.GetDirectoryName(Path.GetFullPath(path)), folder, StringComparison.OrdinalIgnoreCase);
 		}
 
@@ -540,7 +540,7 @@ namespace ClaViCo
 				
 				case 10:
 
-					var FileName = "layouts/" + Methods.TrackNameShort(SEP.TRACKNAME) + "_" + E.BttText.TrimColors() + ".txt";
+					var FileName = Directory_Layouts + "/" + Methods.TrackNameShort(SEP.TRACKNAME) + "_" + E.BttText.TrimColors() + ".txt";
 					if (!IsInLayoutsFolder(FileName))
 					{
 						Mtc(E.UCID, $"Operation not allowed");
@@ -562,8 +562,8 @@ namespace ClaViCo
 					break;
 				case 107:
 					
-					string OLD = "layouts/" + Methods.TrackNameShort(SEP.TRACKNAME) + "_" + E.SelectedLayout + ".txt";
-					string NEW = "layouts/" + Methods.TrackNameShort(SEP.TRACKNAME) + "_" + E.BttText + ".txt";
+					string OLD = Directory_Layouts + "/" + Methods.TrackNameShort(SEP.TRACKNAME) + "_" + E.SelectedLayout + ".txt";
+					string NEW = Directory_Layouts + "/" + Methods.TrackNameShort(SEP.TRACKNAME) + "_" + E.BttText + ".txt";
 
 					if(IsInLayoutsFolder(OLD) && IsInLayoutsFolder(NEW) && File.Exists(OLD) && !File.Exists(NEW))
 						{

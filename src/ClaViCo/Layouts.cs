@@ -110,7 +110,7 @@ namespace ClaViCo
 							RemoveLayout(Conn.UCID, Conn.SelectedLayout);
 							break;
 						case 108:
-							var path = "layouts/" + InSimDotNet.ClaViCo.Methods.TrackNameShort(SEP.TRACKNAME) + "_"
+							var path = Directory_Layouts + "/" + InSimDotNet.ClaViCo.Methods.TrackNameShort(SEP.TRACKNAME) + "_"
 							           + Conn.SelectedLayout + ".txt";
 							File.Delete(path);
 							for (byte i = 100; i < 240; i++)
@@ -318,7 +318,7 @@ namespace ClaViCo
 
 					colour = 0;
 					flag = ButtonStyles.ISB_CLICK | ButtonStyles.ISB_LIGHT;
-					if (900 < int.Parse(count) + GetAllObjectsTotal())
+					if (AUT_OBJECTS_MAX < int.Parse(count) + GetAllObjectsTotal())
 					{
 						colour = 8;
 						flag = ButtonStyles.ISB_C1 | ButtonStyles.ISB_C2 | ButtonStyles.ISB_C4 | ButtonStyles.ISB_LIGHT;
@@ -425,7 +425,7 @@ namespace ClaViCo
 
 				if (!AUP.LAYOUTSLOADED.Contains(layout))
 				{
-					string file = "layouts/" + InSimDotNet.ClaViCo.Methods.TrackNameShort(SEP.TRACKNAME) + "_" + layout + ".txt";
+					string file = Directory_Layouts + "/" + InSimDotNet.ClaViCo.Methods.TrackNameShort(SEP.TRACKNAME) + "_" + layout + ".txt";
 					if (File.Exists(file))
 					{
 						AUP.LAYOUT.ACTION = 1;
@@ -465,7 +465,7 @@ namespace ClaViCo
 
 				if (AUP.LAYOUTSLOADED.Contains(layout))
 				{
-					string file = "layouts/" + InSimDotNet.ClaViCo.Methods.TrackNameShort(SEP.TRACKNAME) + "_" + layout + ".txt";
+					string file = Directory_Layouts + "/" + InSimDotNet.ClaViCo.Methods.TrackNameShort(SEP.TRACKNAME) + "_" + layout + ".txt";
 					if (File.Exists(file))
 					{
 						AUP.LAYOUT.ACTION = 2;
@@ -581,13 +581,13 @@ namespace ClaViCo
 				if (AUP.LAYOUT.INDEX < count)
 				{
 					byte objs = 0;
-					if (!(AUP.LAYOUT.INDEX < count % 30))
+					if (!(AUP.LAYOUT.INDEX < count % AUT_PACKET_MAX))
 					{
-						objs = 30;
+						objs = AUT_PACKET_MAX;
 					}
 					else
 					{
-						objs = (byte)(count % 30);
+						objs = (byte)(count % AUT_PACKET_MAX);
 					}
 
 					var axm = new IS_AXM();

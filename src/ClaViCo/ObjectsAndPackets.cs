@@ -69,7 +69,7 @@ namespace ClaViCo
                             {
                                 if ((int)i > 0)
                                 {
-                                    double radians = Math.Round(Math.Round((double)rotation / 0.71111111111111114, 2, MidpointRounding.AwayFromZero), 1, MidpointRounding.AwayFromZero) * 0.017453292519943295;
+                                    double radians = Math.Round(Math.Round((double)rotation / AUT_HEADING_TO_DOUBLE, 2, MidpointRounding.AwayFromZero), 1, MidpointRounding.AwayFromZero) * 0.017453292519943295;
                                     float sin = (float)Math.Sin(radians);
                                     float cos = (float)Math.Cos(radians);
                                     int dx = (int)(data.Pattern.Info[(int)i].X * 4096 - data.Pattern.Info[0].X * 4096);
@@ -211,7 +211,7 @@ namespace ClaViCo
                     {
                         group = "OTHERS";
                     }
-                    string[] files = Directory.GetFiles("patterns");
+                    string[] files = Directory.GetFiles(Directory_Patterns);
                     string path = string.Empty;
                     bool groupExists = false;
                     string[] fileList = files;
@@ -223,8 +223,8 @@ namespace ClaViCo
                             groupExists = true;
                         }
                     }
-                    path = "patterns/" + group + "_" + patternName + ".txt";
-                    if (!IsInsideFolder("patterns", path))
+                    path = Directory_Patterns + "/" + group + "_" + patternName + ".txt";
+                    if (!IsInsideFolder(Directory_Patterns, path))
                     {
                         Mtc(data.UCID, "Syntax error");
                     }
@@ -247,7 +247,7 @@ namespace ClaViCo
                                     count += 1;
                                 }
                             }
-                            if (count >= 27)
+                            if (count >= AUT_MAX_PATTERNS)
                             {
                                 canSave = false;
                             }
@@ -306,7 +306,7 @@ namespace ClaViCo
                             Mtc(data.UCID, string.Concat(new object[]
                             {
                                 "Error. Max amount of patterns reached (^3",
-                                27,
+                                AUT_MAX_PATTERNS,
                                 "^8)"
                             }));
                         }
