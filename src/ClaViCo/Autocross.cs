@@ -10,7 +10,7 @@ namespace ClaViCo {
             try {
             Data CN = CNS[ucid];
             if (CN.Editor) {
-                byte Id = (byte)61;
+                byte Id = 61;
                 ButtonStyles Trans;
                 byte Saturation;
                 //Introduction

@@ -152,7 +152,7 @@ namespace ClaViCo
                 {
                     string cmd = Console.ReadLine();
 
-                    if (cmd.StartsWith(('!').ToString()))
+                    if (cmd.StartsWith("!"))
                     {
                         switch (cmd.Split('!')[1])
                         {
@@ -187,10 +187,8 @@ namespace ClaViCo
         {
             try {
                 byte result = 0;
-                byte ucid;
-                foreach (byte _ucid in CNS.Keys)
+                foreach (byte ucid in CNS.Keys)
                 {
-                    ucid = _ucid;
                     if (CNS[ucid].PLID == plid)
                     {
                         result = ucid;
@@ -200,9 +198,8 @@ namespace ClaViCo
                 if (result == 0)
                 {                    
                     LogError("GetByCns (" + packet + "): " + plid);
-                    foreach (byte _plid in IDS.Keys)
+                    foreach (byte ucid in IDS.Keys)
                     {
-                        ucid = _plid;
                         if (IDS[ucid] == plid)
                         {
                             result = ucid;
@@ -401,7 +398,6 @@ namespace ClaViCo
         public int ScrollerClick(byte ucid, bool UpDown, int scroller, byte bump, byte maxrows, int count)
         {
             //take this in case of event change           
-            bool go = true;
             int result = 0;
             if (UpDown == false)
             {
@@ -415,7 +411,7 @@ namespace ClaViCo
                     Mtc(ucid, "Not possible");
                 }
             }
-            else if (UpDown == go)
+            else if (UpDown)
             {
                 if (maxrows + scroller + bump <= count)
                 {
@@ -471,10 +467,9 @@ namespace ClaViCo
         /// <returns></returns>
         public string BoolToAddDel(bool value)
         {
-            bool go = true;
             string result = String.Empty;
             if (value == false) result = ("^1Del");
-            else if (value == go) result = ("^2Add");
+            else if (value) result = ("^2Add");
             return result;
         }
         public DateTime StringToDatetime(string s)//GetDate + " " + GetTime
@@ -705,7 +700,6 @@ namespace ClaViCo
         /// <param name="ucid">UCID</param>
         public void OpenEditor(byte ucid)
         {
-            bool go = true;
             Data d = CNS[ucid];
             if (d.Editor == false) 
             {
@@ -729,7 +723,7 @@ namespace ClaViCo
                 UpdateTotalObjectsButton(d.UCID);
                 AutocrossHud(d.UCID);
             }
-            else if (d.Editor == go) { CloseEditor(d.UCID); }                
+            else if (d.Editor) { CloseEditor(d.UCID); }                
         }
         /// <summary>
         /// Close AutoX editor

@@ -130,10 +130,9 @@ namespace ClaViCo
 				if (layouts.Length > 0)
 				{
 					var Papercuts = new Dictionary<string, List<string>>();
-					foreach (var layout in layouts)
+					foreach (var p in layouts)
 					{
-						var p = layout;
-						string Cut = string.Concat(Path.GetFileNameWithoutExtension(p).Split('_')[0]);
+						string Cut = Path.GetFileNameWithoutExtension(p).Split('_')[0];
 						var someList = new List<string>();
 						
 						if (!Papercuts.ContainsKey(Cut)) {
@@ -167,12 +166,11 @@ namespace ClaViCo
 					LEN = 4;
 					foreach (var Papercut in Papercuts.Keys)
 					{
-						foreach (var Pattern in Papercuts[Papercut])
+						foreach (var p in Papercuts[Papercut])
 						{	
-							var p = Pattern; 
 							if (Papercut == SelPapercut){
 
-								string NAM = (string) Path.GetFileNameWithoutExtension(p).Split('_')[1];
+								string NAM = Path.GetFileNameWithoutExtension(p).Split('_')[1];
 								FSZ = 8;
 								BSTYLE = ButtonStyles.ISB_DARK;
 								if(E.ClickID==WIP)
@@ -248,10 +246,9 @@ namespace ClaViCo
 															if (layouts.Length > 0)
 															{
 																var Papercuts = new List<string>();
-																foreach (var layout in layouts)
+																foreach (var p in layouts)
 																{
-																	var p = layout;
-																	string Cut = string.Concat(Path.GetFileNameWithoutExtension(p).Split('_')[0]);
+																	string Cut = Path.GetFileNameWithoutExtension(p).Split('_')[0];
 																	
 																	if (!Papercuts.Contains(Cut)) {
 																		Papercuts.Add(Cut);
@@ -265,14 +262,13 @@ namespace ClaViCo
 																else
 																{
 																	var PatternsInPapercut = new List<string>();
-																	foreach (var layout in layouts)
+																	foreach (var p in layouts)
 																	{
-																		var p = layout;
 																		if(Path.GetFileNameWithoutExtension(p).StartsWith(Papercuts.ElementAt(E.PatternMenu)))
 																			PatternsInPapercut.Add(p);
 																	}
 																	string pattern = PatternsInPapercut[clickid - (12 + Papercuts.Count + 1)];
-																	E.PatternName = string.Concat(Path.GetFileNameWithoutExtension(pattern).Split('_')[1]);
+																	E.PatternName = Path.GetFileNameWithoutExtension(pattern).Split('_')[1];
 																	E.PatternOri.Info.Clear();
 																	//Gets patterns values..
 																	string[] allLines = File.ReadLines(pattern).ToArray();

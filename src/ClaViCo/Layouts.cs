@@ -35,15 +35,14 @@ namespace ClaViCo
 				ButtonStyles flag = default(ButtonStyles);
 				var dirPlusNames = new List<string[]>();
 
-				foreach (var fileSearch in System.IO.Directory.GetFiles(Directory_Layouts).OrderBy(f => f))
+				foreach (var dir in System.IO.Directory.GetFiles(Directory_Layouts).OrderBy(f => f))
 				{
-					string dir = fileSearch;
 					if (Path.GetFileNameWithoutExtension(dir).StartsWith(InSimDotNet.ClaViCo.Methods.TrackNameShort(SEP.TRACKNAME)))
 					{
 						string name =
 							Path.GetFileNameWithoutExtension(dir).Replace(
 								InSimDotNet.ClaViCo.Methods.TrackNameShort(SEP.TRACKNAME) + "_", "");
-						string count = string.Concat(FileCountLines(dir));
+						string count = FileCountLines(dir).ToString();
 						string date = File.GetLastWriteTime(dir).ToShortDateString();
 						dirPlusNames.Add(new string[] { name, count, date });
 					}

@@ -17,7 +17,7 @@ namespace ClaViCo
             try
             {
                 Data data = CNS[ucid];
-                int step = (int)data.AutocrossMultiplier;
+                int step = data.AutocrossMultiplier;
                 if (data.RightClick)
                 {
                     step = -step;
@@ -26,7 +26,7 @@ namespace ClaViCo
                 {
                     case 0:
                         {
-                            ObjectInfo objectInfo = data.Objects.Info.Last<ObjectInfo>();
+                            ObjectInfo objectInfo = data.Objects.Info.Last();
                             IS_AXM removeAxm = new IS_AXM
                             {
                                 PMOAction = ActionFlags.PMO_DEL_OBJECTS
@@ -50,41 +50,41 @@ namespace ClaViCo
                             Axm2(data.UCID, pattern);
                             sbyte turn = (sbyte)step;
                             byte currentTurn = (byte)(data.Pattern.Info[0].Heading - data.PatternOri.Info[0].Heading);
-                            byte rotation = (byte)((int)turn + (int)currentTurn);
+                            byte rotation = (byte)(turn + currentTurn);
                             data.Pattern.Info[0].Heading += (byte)turn;
                             data.Pattern.Info.Clear();
-                            for (byte i = 0; (int)i < data.PatternOri.Info.Count; i += 1)
+                            for (byte i = 0; i < data.PatternOri.Info.Count; i++)
                             {
                                 data.Pattern.Info.Add(new ObjectInfo
                                 {
-                                    X = data.PatternOri.Info[(int)i].X,
-                                    Y = data.PatternOri.Info[(int)i].Y,
-                                    Zchar = data.PatternOri.Info[(int)i].Zchar,
-                                    Heading = data.PatternOri.Info[(int)i].Heading,
-                                    Index = data.PatternOri.Info[(int)i].Index,
-                                    Flags = data.PatternOri.Info[(int)i].Flags
+                                    X = data.PatternOri.Info[i].X,
+                                    Y = data.PatternOri.Info[i].Y,
+                                    Zchar = data.PatternOri.Info[i].Zchar,
+                                    Heading = data.PatternOri.Info[i].Heading,
+                                    Index = data.PatternOri.Info[i].Index,
+                                    Flags = data.PatternOri.Info[i].Flags
                                 });
                             }
-                            for (byte i = 0; (int)i < data.Pattern.Info.Count; i += 1)
+                            for (byte i = 0; i < data.Pattern.Info.Count; i++)
                             {
-                                if ((int)i > 0)
+                                if (i > 0)
                                 {
-                                    double radians = Math.Round(Math.Round((double)rotation / AUT_HEADING_TO_DOUBLE, 2, MidpointRounding.AwayFromZero), 1, MidpointRounding.AwayFromZero) * 0.017453292519943295;
+                                    double radians = Math.Round(Math.Round(rotation / AUT_HEADING_TO_DOUBLE, 2, MidpointRounding.AwayFromZero), 1, MidpointRounding.AwayFromZero) * 0.017453292519943295;
                                     float sin = (float)Math.Sin(radians);
                                     float cos = (float)Math.Cos(radians);
-                                    int dx = (int)(data.Pattern.Info[(int)i].X * 4096 - data.Pattern.Info[0].X * 4096);
-                                    int dy = (int)(data.Pattern.Info[(int)i].Y * 4096 - data.Pattern.Info[0].Y * 4096);
-                                    float rotatedX = (float)dx * cos - (float)dy * sin;
-                                    float rotatedY = (float)dx * sin + (float)dy * cos;
-                                    dx = (int)rotatedX + (int)data.Pattern.Info[0].X * 4096;
-                                    dy = (int)rotatedY + (int)data.Pattern.Info[0].Y * 4096;
-                                    data.Pattern.Info[(int)i].X = (short)(dx / 4096);
-                                    data.Pattern.Info[(int)i].Y = (short)(dy / 4096);
+                                    int dx = data.Pattern.Info[i].X * 4096 - data.Pattern.Info[0].X * 4096;
+                                    int dy = data.Pattern.Info[i].Y * 4096 - data.Pattern.Info[0].Y * 4096;
+                                    float rotatedX = dx * cos - dy * sin;
+                                    float rotatedY = dx * sin + dy * cos;
+                                    dx = (int)rotatedX + data.Pattern.Info[0].X * 4096;
+                                    dy = (int)rotatedY + data.Pattern.Info[0].Y * 4096;
+                                    data.Pattern.Info[i].X = (short)(dx / 4096);
+                                    data.Pattern.Info[i].Y = (short)(dy / 4096);
                                 }
                             }
-                            for (byte i = 0; (int)i < data.Pattern.Info.Count; i += 1)
+                            for (byte i = 0; i < data.Pattern.Info.Count; i++)
                             {
-                                data.Pattern.Info[(int)i].Heading += rotation;
+                                data.Pattern.Info[i].Heading += rotation;
                             }
                             data.Pattern.PMOAction = ActionFlags.PMO_ADD_OBJECTS;
                             Axm2(data.UCID, data.Pattern);
@@ -107,7 +107,7 @@ namespace ClaViCo
             try
             {
                 Data data = CNS[ucid];
-                short step = (short)data.AutocrossMultiplier;
+                short step = data.AutocrossMultiplier;
                 if (data.RightClick)
                 {
                     step *= 3;
@@ -116,7 +116,7 @@ namespace ClaViCo
                 {
                     case 0:
                         {
-                            ObjectInfo objectInfo = data.Objects.Info.Last<ObjectInfo>();
+                            ObjectInfo objectInfo = data.Objects.Info.Last();
                             short newX = (short)(objectInfo.X + GetNewObjX(step, objectInfo.Heading, LeftRightUpDown));
                             short newY = (short)(objectInfo.Y + GetNewObjY(step, objectInfo.Heading, LeftRightUpDown));
                             if (!IdenticalXY(data.UCID, newX, newY))
@@ -145,24 +145,24 @@ namespace ClaViCo
                             IS_AXM pattern = data.Pattern;
                             pattern.PMOAction = ActionFlags.PMO_DEL_OBJECTS;
                             Axm2(data.UCID, pattern);
-                            for (byte i = 0; (int)i < data.Pattern.Info.Count; i += 1)
+                            for (byte i = 0; i < data.Pattern.Info.Count; i++)
                             {
-                                data.Pattern.Info[(int)i].X += (short)GetNewObjX(step, data.objH, LeftRightUpDown);
-                                data.Pattern.Info[(int)i].Y += (short)GetNewObjY(step, data.objH, LeftRightUpDown);
+                                data.Pattern.Info[i].X += GetNewObjX(step, data.objH, LeftRightUpDown);
+                                data.Pattern.Info[i].Y += GetNewObjY(step, data.objH, LeftRightUpDown);
                             }
                             data.Pattern.PMOAction = ActionFlags.PMO_ADD_OBJECTS;
                             Axm2(data.UCID, data.Pattern);
                             data.PatternOri.Info.Clear();
-                            for (byte i = 0; (int)i < data.Pattern.Info.Count; i += 1)
+                            for (byte i = 0; i < data.Pattern.Info.Count; i++)
                             {
                                 data.PatternOri.Info.Add(new ObjectInfo
                                 {
-                                    X = data.Pattern.Info[(int)i].X,
-                                    Y = data.Pattern.Info[(int)i].Y,
-                                    Zchar = data.Pattern.Info[(int)i].Zchar,
-                                    Heading = data.Pattern.Info[(int)i].Heading,
-                                    Index = data.Pattern.Info[(int)i].Index,
-                                    Flags = data.Pattern.Info[(int)i].Flags
+                                    X = data.Pattern.Info[i].X,
+                                    Y = data.Pattern.Info[i].Y,
+                                    Zchar = data.Pattern.Info[i].Zchar,
+                                    Heading = data.Pattern.Info[i].Heading,
+                                    Index = data.Pattern.Info[i].Index,
+                                    Flags = data.Pattern.Info[i].Flags
                                 });
                             }
                             return;
@@ -197,10 +197,7 @@ namespace ClaViCo
             try
             {
                 Data data = CNS[ucid];
-                string[] words = data.Msg.DATA_STRING.Split(new char[]
-                {
-                    ' '
-                });
+                string[] words = data.Msg.DATA_STRING.Split(' ');
                 if (words.Length > 1)
                 {
                     string amountText = words[0];
@@ -214,10 +211,8 @@ namespace ClaViCo
                     string[] files = Directory.GetFiles(Directory_Patterns);
                     string path = string.Empty;
                     bool groupExists = false;
-                    string[] fileList = files;
-                    for (int i = 0; i < fileList.Length; i++)
+                    foreach (string file in files)
                     {
-                        string file = fileList[i];
                         if (Path.GetFileNameWithoutExtension(file).StartsWith(group + "_"))
                         {
                             groupExists = true;
@@ -238,13 +233,11 @@ namespace ClaViCo
                         if (groupExists)
                         {
                             byte count = 0;
-                            fileList = files;
-                            for (int i = 0; i < fileList.Length; i++)
+                            foreach (string file in files)
                             {
-                                string file = fileList[i];
                                 if (Path.GetFileNameWithoutExtension(file).StartsWith(group + "_"))
                                 {
-                                    count += 1;
+                                    count++;
                                 }
                             }
                             if (count >= AUT_MAX_PATTERNS)
@@ -255,60 +248,25 @@ namespace ClaViCo
                         if (canSave)
                         {
                             byte amount = Convert.ToByte(amountText);
-                            if (amount <= 30 && (int)amount <= data.Objects.Info.Count)
+                            if (amount <= AUT_PACKET_MAX && amount <= data.Objects.Info.Count)
                             {
                                 using (TextWriter writer = File.CreateText(path))
                                 {
-                                    for (int j = data.Objects.Info.Count - (int)amount; j < data.Objects.Info.Count; j++)
+                                    for (int j = data.Objects.Info.Count - amount; j < data.Objects.Info.Count; j++)
                                     {
-                                        writer.WriteLine(string.Concat(new object[]
-                                        {
-                                            "X",
-                                            data.Objects.Info[j].X,
-                                            " Y",
-                                            data.Objects.Info[j].Y,
-                                            " Z",
-                                            data.Objects.Info[j].Zchar,
-                                            " H",
-                                            data.Objects.Info[j].Heading,
-                                            " I",
-                                            data.Objects.Info[j].Index,
-                                            " F",
-                                            data.Objects.Info[j].Flags
-                                        }));
+                                        writer.WriteLine("X" + data.Objects.Info[j].X + " Y" + data.Objects.Info[j].Y + " Z" + data.Objects.Info[j].Zchar
+                                            + " H" + data.Objects.Info[j].Heading + " I" + data.Objects.Info[j].Index + " F" + data.Objects.Info[j].Flags);
                                     }
                                 }
-                                Mtc(data.UCID, string.Concat(new object[]
-                                {
-                                    "Your pattern ^3",
-                                    patternName,
-                                    " ^8was saved to database (^3",
-                                    amount,
-                                    " ^8objects) in group ^3",
-                                    group
-                                }));
+                                Mtc(data.UCID, "Your pattern ^3" + patternName + " ^8was saved to database (^3" + amount + " ^8objects) in group ^3" + group);
                                 return;
                             }
-                            Mtc(data.UCID, string.Concat(new object[]
-                            {
-                                "Error. Amount (^3",
-                                amountText,
-                                "^8) exceeds ",
-                                30,
-                                " or exceeds amount of objects added (^3",
-                                data.Objects.Info.Count,
-                                "^8)"
-                            }));
+                            Mtc(data.UCID, "Error. Amount (^3" + amountText + "^8) exceeds " + AUT_PACKET_MAX + " or exceeds amount of objects added (^3" + data.Objects.Info.Count + "^8)");
                             return;
                         }
                         else
                         {
-                            Mtc(data.UCID, string.Concat(new object[]
-                            {
-                                "Error. Max amount of patterns reached (^3",
-                                AUT_MAX_PATTERNS,
-                                "^8)"
-                            }));
+                            Mtc(data.UCID, "Error. Max amount of patterns reached (^3" + AUT_MAX_PATTERNS + "^8)");
                         }
                     }
                 }
@@ -354,21 +312,20 @@ namespace ClaViCo
                         break;
                     case ActionFlags.PMO_DEL_OBJECTS:
                         {
-                            for (byte i = 0; (int)i < AUP.CHECKPOINTS.Info.Count; i += 1)
+                            for (byte i = 0; i < AUP.CHECKPOINTS.Info.Count; i++)
                             {
-                                if ((int)AUP.CHECKPOINTS.Info[(int)i].X == (int)oi.X && (int)AUP.CHECKPOINTS.Info[(int)i].Y == (int)oi.Y)
+                                if (AUP.CHECKPOINTS.Info[i].X == oi.X && AUP.CHECKPOINTS.Info[i].Y == oi.Y)
                                 {
-                                    AUP.CHECKPOINTS.Info.RemoveAt((int)i);
+                                    AUP.CHECKPOINTS.Info.RemoveAt(i);
                                 }
                             }
                             break;
                         }
                 }
                 SortedDictionary<byte, ObjectInfo> checkpointsByNumber = new SortedDictionary<byte, ObjectInfo>();
-                foreach (ObjectInfo objectInfo in AUP.CHECKPOINTS.Info)
+                foreach (ObjectInfo checkpoint in AUP.CHECKPOINTS.Info)
                 {
-                    ObjectInfo checkpoint = objectInfo;
-                    byte number = (byte)((int)checkpoint.Flags - 128);
+                    byte number = (byte)(checkpoint.Flags - 128);
                     number %= 4;
                     if (!checkpointsByNumber.ContainsKey(number))
                     {
@@ -376,10 +333,9 @@ namespace ClaViCo
                     }
                 }
                 AUP.CHECKPOINTS.Info.Clear();
-                foreach (ObjectInfo objectInfo in checkpointsByNumber.Values)
+                foreach (ObjectInfo checkpoint in checkpointsByNumber.Values)
                 {
-                    ObjectInfo item = objectInfo;
-                    AUP.CHECKPOINTS.Info.Add(item);
+                    AUP.CHECKPOINTS.Info.Add(checkpoint);
                 }
             }
             catch
@@ -463,17 +419,17 @@ namespace ClaViCo
                         }
                     case ActionFlags.PMO_LOADING_FILE:
                         {
-                            for (byte i = 0; (int)i < (int)axm.NumO; i += 1)
+                            for (byte i = 0; i < axm.NumO; i++)
                             {
-                                AUP.OBJECTS.Info.Add(axm.Info[(int)i]);
+                                AUP.OBJECTS.Info.Add(axm.Info[i]);
                             }
                             foreach (Data data in CNS.Values)
                             {
                                 if ((data.Editor || data.Layouts) && data.Import)
                                 {
-                                    for (byte i = 0; (int)i < (int)axm.NumO; i += 1)
+                                    for (byte i = 0; i < axm.NumO; i++)
                                     {
-                                        data.Objects.Info.Add(axm.Info[(int)i]);
+                                        data.Objects.Info.Add(axm.Info[i]);
                                     }
                                     if ((int)axm.PMOFlags == 1)
                                     {
@@ -482,17 +438,17 @@ namespace ClaViCo
                                     AutocrossHud(data.UCID);
                                 }
                             }
-                            for (byte i = 0; (int)i < (int)axm.NumO; i += 1)
+                            for (byte i = 0; i < axm.NumO; i++)
                             {
-                                if ((int)axm.Info[(int)i].Index < 192 && (int)axm.Info[(int)i].Flags >= 128)
+                                if (axm.Info[i].Index < 192 && axm.Info[i].Flags >= 128)
                                 {
-                                    if ((int)axm.Info[(int)i].Flags == 128)
+                                    if (axm.Info[i].Flags == 128)
                                     {
-                                        AddDelStartposition(axm.Info[(int)i], axm.PMOAction);
+                                        AddDelStartposition(axm.Info[i], axm.PMOAction);
                                     }
-                                    else if ((int)axm.Info[(int)i].Flags > 128)
+                                    else if (axm.Info[i].Flags > 128)
                                     {
-                                        AddDelCheckpoint(axm.Info[(int)i], axm.PMOAction);
+                                        AddDelCheckpoint(axm.Info[i], axm.PMOAction);
                                     }
                                 }
                             }
@@ -500,25 +456,25 @@ namespace ClaViCo
                         }
                     case ActionFlags.PMO_ADD_OBJECTS:
                         {
-                            if ((int)AUP.LAYOUT.ACTION == 1)
+                            if (AUP.LAYOUT.ACTION == 1)
                             {
                                 LoadRemoveLayout();
                             }
-                            if ((int)axm.UCID > 0)
+                            if (axm.UCID > 0)
                             {
-                                AddDelObjects((byte)axm.UCID, axm);
+                                AddDelObjects(axm.UCID, axm);
                             }
-                            for (byte i = 0; (int)i < (int)axm.NumO; i += 1)
+                            for (byte i = 0; i < axm.NumO; i++)
                             {
-                                if ((int)axm.Info[(int)i].Index < 192 && (int)axm.Info[(int)i].Flags >= 128)
+                                if (axm.Info[i].Index < 192 && axm.Info[i].Flags >= 128)
                                 {
-                                    if ((int)axm.Info[(int)i].Flags == 128)
+                                    if (axm.Info[i].Flags == 128)
                                     {
-                                        AddDelStartposition(axm.Info[(int)i], axm.PMOAction);
+                                        AddDelStartposition(axm.Info[i], axm.PMOAction);
                                     }
-                                    else if ((int)axm.Info[(int)i].Flags > 128)
+                                    else if (axm.Info[i].Flags > 128)
                                     {
-                                        AddDelCheckpoint(axm.Info[(int)i], axm.PMOAction);
+                                        AddDelCheckpoint(axm.Info[i], axm.PMOAction);
                                     }
                                 }
                             }
@@ -526,9 +482,9 @@ namespace ClaViCo
                             {
                                 if (data.Import)
                                 {
-                                    for (byte i = 0; (int)i < (int)axm.NumO; i += 1)
+                                    for (byte i = 0; i < axm.NumO; i++)
                                     {
-                                        data.Objects.Info.Add(axm.Info[(int)i]);
+                                        data.Objects.Info.Add(axm.Info[i]);
                                     }
                                     AutocrossHud(data.UCID);
                                 }
@@ -537,25 +493,25 @@ namespace ClaViCo
                         }
                     case ActionFlags.PMO_DEL_OBJECTS:
                         {
-                            if ((int)AUP.LAYOUT.ACTION == 2)
+                            if (AUP.LAYOUT.ACTION == 2)
                             {
                                 LoadRemoveLayout();
                             }
-                            if ((int)axm.UCID > 0)
+                            if (axm.UCID > 0)
                             {
-                                AddDelObjects((byte)axm.UCID, axm);
+                                AddDelObjects(axm.UCID, axm);
                             }
-                            for (byte i = 0; (int)i < (int)axm.NumO; i += 1)
+                            for (byte i = 0; i < axm.NumO; i++)
                             {
-                                if ((int)axm.Info[(int)i].Index < 192 && (int)axm.Info[(int)i].Flags >= 128)
+                                if (axm.Info[i].Index < 192 && axm.Info[i].Flags >= 128)
                                 {
-                                    if ((int)axm.Info[(int)i].Flags == 128)
+                                    if (axm.Info[i].Flags == 128)
                                     {
-                                        AddDelStartposition(axm.Info[(int)i], axm.PMOAction);
+                                        AddDelStartposition(axm.Info[i], axm.PMOAction);
                                     }
-                                    else if ((int)axm.Info[(int)i].Flags > 128)
+                                    else if (axm.Info[i].Flags > 128)
                                     {
-                                        AddDelCheckpoint(axm.Info[(int)i], axm.PMOAction);
+                                        AddDelCheckpoint(axm.Info[i], axm.PMOAction);
                                     }
                                 }
                             }
@@ -563,9 +519,9 @@ namespace ClaViCo
                         }
                 }
                 bool markerChanged = false;
-                for (byte i = 0; (int)i < (int)axm.NumO; i += 1)
+                for (byte i = 0; i < axm.NumO; i++)
                 {
-                    if ((int)axm.Info[(int)i].Index < 192 && (int)axm.Info[(int)i].Flags >= 128)
+                    if (axm.Info[i].Index < 192 && axm.Info[i].Flags >= 128)
                     {
                         markerChanged = true;
                     }
@@ -595,40 +551,40 @@ namespace ClaViCo
                 {
                     case ActionFlags.PMO_ADD_OBJECTS:
                         {
-                            for (byte i = 0; (int)i < axm.Info.Count; i += 1)
+                            for (byte i = 0; i < axm.Info.Count; i++)
                             {
-                                AUP.OBJECTS.Info.Add(axm.Info[(int)i]);
+                                AUP.OBJECTS.Info.Add(axm.Info[i]);
                             }
-                            if ((int)ucid > 0)
+                            if (ucid > 0)
                             {
                                 Data data = CNS[ucid];
-                                for (byte i = 0; (int)i < axm.Info.Count; i += 1)
+                                for (byte i = 0; i < axm.Info.Count; i++)
                                 {
-                                    data.Objects.Info.Add(axm.Info[(int)i]);
+                                    data.Objects.Info.Add(axm.Info[i]);
                                 }
                             }
                             break;
                         }
                     case ActionFlags.PMO_DEL_OBJECTS:
                         {
-                            for (byte i = 0; (int)i < axm.Info.Count; i += 1)
+                            for (byte i = 0; i < axm.Info.Count; i++)
                             {
                                 for (int j = 0; j < AUP.OBJECTS.Info.Count; j++)
                                 {
-                                    if ((int)AUP.OBJECTS.Info[j].X == (int)axm.Info[(int)i].X && (int)AUP.OBJECTS.Info[j].Y == (int)axm.Info[(int)i].Y && AUP.OBJECTS.Info[j].Zchar == axm.Info[(int)i].Zchar && (int)AUP.OBJECTS.Info[j].Heading == (int)axm.Info[(int)i].Heading)
+                                    if (AUP.OBJECTS.Info[j].X == axm.Info[i].X && AUP.OBJECTS.Info[j].Y == axm.Info[i].Y && AUP.OBJECTS.Info[j].Zchar == axm.Info[i].Zchar && AUP.OBJECTS.Info[j].Heading == axm.Info[i].Heading)
                                     {
                                         AUP.OBJECTS.Info.RemoveAt(j);
                                     }
                                 }
                             }
-                            if ((int)ucid > 0)
+                            if (ucid > 0)
                             {
                                 Data data = CNS[ucid];
-                                for (byte i = 0; (int)i < axm.Info.Count; i += 1)
+                                for (byte i = 0; i < axm.Info.Count; i++)
                                 {
                                     for (int j = 0; j < data.Objects.Info.Count; j++)
                                     {
-                                        if ((int)data.Objects.Info[j].X == (int)axm.Info[(int)i].X && (int)data.Objects.Info[j].Y == (int)axm.Info[(int)i].Y && data.Objects.Info[j].Zchar == axm.Info[(int)i].Zchar && (int)data.Objects.Info[j].Heading == (int)axm.Info[(int)i].Heading)
+                                        if (data.Objects.Info[j].X == axm.Info[i].X && data.Objects.Info[j].Y == axm.Info[i].Y && data.Objects.Info[j].Zchar == axm.Info[i].Zchar && data.Objects.Info[j].Heading == axm.Info[i].Heading)
                                         {
                                             data.Objects.Info.RemoveAt(j);
                                         }
@@ -641,12 +597,12 @@ namespace ClaViCo
                     default:
                         return;
                 }
-                if ((int)ucid > 0)
+                if (ucid > 0)
                 {
                     Data data = CNS[ucid];
                     if (data.Objects.Info.Count > 0)
                     {
-                        ObjectInfo objectInfo = data.Objects.Info.Last<ObjectInfo>();
+                        ObjectInfo objectInfo = data.Objects.Info.Last();
                         data.objX = objectInfo.X;
                         data.objY = objectInfo.Y;
                         data.objZ = (sbyte)objectInfo.Zchar;
@@ -956,7 +912,7 @@ namespace ClaViCo
             try
             {
                 Tiny(TinyType.TINY_AXI);
-                if ((int)axm.UCID > 0)
+                if (axm.UCID > 0)
                 {
                     Data data = CNS[axm.UCID];
                     data.pAXM = axm;
