@@ -13,7 +13,7 @@ namespace ClaViCo
 	{
 		public void UpdateEditorSubmenus(byte ucid)
 		{
-			byte WIP=11, LEF=6, TOP=176, WID=24, LEN=5; 
+			byte ID=11, TOP=6, LEF=176, WID=24, LEN=5; 
 			var BSTYLE = ButtonStyles.None;
 			byte FSZ = 0;
 			var E = CNS[ucid];
@@ -30,14 +30,14 @@ namespace ClaViCo
 						FSZ = 0;
 						if (E.objI == obj.INDEX)
 							FSZ = 7;
-						Btn(E.UCID, WIP, ButtonStyles.ISB_CLICK | ButtonStyles.ISB_LIGHT, LEF, TOP, WID, LEN, "^" + FSZ + obj.NAME);
-						WIP++;
-						LEF += LEN;
+						Btn(E.UCID, ID, ButtonStyles.ISB_CLICK | ButtonStyles.ISB_LIGHT, TOP, LEF, WID, LEN, "^" + FSZ + obj.NAME);
+						ID++;
+						TOP += LEN;
 					}
 				}
 
 		//HERE IS CHALK / CONES / TYRES COLORS, MARSHALL PARAMETERS
-				TOP = 176;
+				LEF = 176;
 				WID = 24; 
 				LEN = 5; 
 				switch(E.EditorMenu){
@@ -48,9 +48,9 @@ namespace ClaViCo
 							BSTYLE = ButtonStyles.ISB_DARK;
 							if (i == E.objF)
 								BSTYLE = ButtonStyles.ISB_LIGHT;
-							Btn(E.UCID, WIP, BSTYLE | ButtonStyles.ISB_CLICK, LEF, TOP, WID, LEN, COLORS[i] + AUT_SUBMENU_COLORCHAR);
-							WIP++;
-							TOP += WID;
+							Btn(E.UCID, ID, BSTYLE | ButtonStyles.ISB_CLICK, TOP, LEF, WID, LEN, COLORS[i] + AUT_SUBMENU_COLORCHAR);
+							ID++;
+							LEF += WID;
 						}	
 						break;
 					case EDITORMENUS.TYRES:
@@ -60,9 +60,9 @@ namespace ClaViCo
 							BSTYLE = ButtonStyles.ISB_DARK;
 							if (i == E.objF)
 								BSTYLE = ButtonStyles.ISB_LIGHT;
-							Btn(E.UCID, WIP, BSTYLE | ButtonStyles.ISB_CLICK, LEF, TOP, WID, LEN, TCOLORS[i] + AUT_SUBMENU_COLORCHAR);
-							WIP++;
-							TOP += WID;
+							Btn(E.UCID, ID, BSTYLE | ButtonStyles.ISB_CLICK, TOP, LEF, WID, LEN, TCOLORS[i] + AUT_SUBMENU_COLORCHAR);
+							ID++;
+							LEF += WID;
 						}	
 						break;
 					case EDITORMENUS.MARSHALL:
@@ -93,9 +93,9 @@ namespace ClaViCo
 								BSTYLE = ButtonStyles.ISB_LIGHT | ButtonStyles.ISB_C4 | ButtonStyles.ISB_C2 | ButtonStyles.ISB_C1;
 								FSZ = 8;
 							}
-							Btn(E.UCID, WIP, BSTYLE, LEF, TOP, WID, LEN, $"^{FSZ}" + ((INDEXFLAG)i).ToString().Replace("_"," ").ToLower());
-							WIP++;
-							LEF += LEN;
+							Btn(E.UCID, ID, BSTYLE, TOP, LEF, WID, LEN, $"^{FSZ}" + ((INDEXFLAG)i).ToString().Replace("_"," ").ToLower());
+							ID++;
+							TOP += LEN;
 						}
 					//Marshall & Index Controls
 						//Flags -
@@ -106,13 +106,13 @@ namespace ClaViCo
 							BSTYLE = ButtonStyles.ISB_LIGHT | ButtonStyles.ISB_C4 | ButtonStyles.ISB_C2 | ButtonStyles.ISB_C1;
 							FSZ = 8;
 						}
-						Btn(E.UCID, WIP, BSTYLE, LEF, 176, 4, LEN, $"^{FSZ}‹");
-							WIP++;
-						Btn(E.UCID, WIP, BSTYLE, LEF, 180, 16, LEN, $"^{FSZ}{RadiusToMeters(E.objF, E.indexF)}m");
-							WIP++;
+						Btn(E.UCID, ID, BSTYLE, TOP, 176, 4, LEN, $"^{FSZ}‹");
+							ID++;
+						Btn(E.UCID, ID, BSTYLE, TOP, 180, 16, LEN, $"^{FSZ}{RadiusToMeters(E.objF, E.indexF)}m");
+							ID++;
 						//Flags +
-						Btn(E.UCID, WIP, BSTYLE, LEF, 196, 4, LEN, $"^{FSZ}›");
-							WIP++;
+						Btn(E.UCID, ID, BSTYLE, TOP, 196, 4, LEN, $"^{FSZ}›");
+							ID++;
 					break;
 					case EDITORMENUS.CONES:
 					break;
@@ -121,73 +121,73 @@ namespace ClaViCo
 		//PATTERNS
 			else
 			{	BSTYLE = ButtonStyles.ISB_CLICK | ButtonStyles.ISB_LIGHT;
-				Btn(E.UCID, WIP, BSTYLE, LEF, TOP, WID, LEN, "^2Add ^0x " + E.AddPattern);
-					WIP++;LEF += LEN;
-				Btn(E.UCID, WIP, BSTYLE, LEF, TOP, WID, LEN, $"^1Del ^0x " + E.DelPattern);
-					WIP++;LEF += LEN;
+				Btn(E.UCID, ID, BSTYLE, TOP, LEF, WID, LEN, "^2Add ^0x " + E.AddPattern);
+					ID++;TOP += LEN;
+				Btn(E.UCID, ID, BSTYLE, TOP, LEF, WID, LEN, $"^1Del ^0x " + E.DelPattern);
+					ID++;TOP += LEN;
 
-				string[] layouts = Directory.GetFiles(Directory_Patterns);
-				if (layouts.Length > 0)
+				string[] patterns = Directory.GetFiles(Directory_Patterns);
+				if (patterns.Length > 0)
 				{
-					var Papercuts = new Dictionary<string, List<string>>();
-					foreach (var p in layouts)
+					var Groups = new Dictionary<string, List<string>>();
+					foreach (var p in patterns)
 					{
-						string Cut = Path.GetFileNameWithoutExtension(p).Split('_')[0];
+						string Group = Path.GetFileNameWithoutExtension(p).Split('_')[0];
 						var someList = new List<string>();
 						
-						if (!Papercuts.ContainsKey(Cut)) {
+						if (!Groups.ContainsKey(Group)) {
 							someList = new List<string>();
 							someList.Add(p);
-							Papercuts.Add(Cut, someList);
+							Groups.Add(Group, someList);
 						} else {
-							someList = Papercuts[Cut];
+							someList = Groups[Group];
 							someList.Add(p);
-							Papercuts[Cut] = new List<string>(someList); //New references / fixes bug
+							Groups[Group] = new List<string>(someList); //New references / fixes bug
 						}
 					}
 
-					byte Pc = 0;
-					string SelPapercut = string.Empty;
-					foreach (var Papercut in Papercuts.Keys)
+					byte GroupIndex = 0;
+					string SelGroup = string.Empty;
+					foreach (var Group in Groups.Keys)
 					{
 						char COL = '0';
-						if (E.PatternMenu == Pc)
+						if (E.PatternMenu == GroupIndex)
 						{
 							COL = '7';
-							SelPapercut = Papercut;
+							SelGroup = Group;
 						}
-						int I = Papercuts[Papercut].Count;
-						Btn(E.UCID, WIP, BSTYLE, LEF, TOP, WID, 5, $"^{COL}{Papercut}" + " [" + I + "]");
-							WIP++;	
-						LEF += 5;
-						Pc++;
+						int I = Groups[Group].Count;
+						Btn(E.UCID, ID, BSTYLE, TOP, LEF, WID, 5, $"^{COL}{Group}" + " [" + I + "]");
+							ID++;	
+						TOP += 5;
+						GroupIndex++;
 					}
-					LEF++;
+					TOP++;
 					LEN = 4;
-					foreach (var Papercut in Papercuts.Keys)
+					foreach (var Group in Groups.Keys)
 					{
-						foreach (var p in Papercuts[Papercut])
+						foreach (var p in Groups[Group])
 						{	
-							if (Papercut == SelPapercut){
+							if (Group == SelGroup){
 
 								string NAM = Path.GetFileNameWithoutExtension(p).Split('_')[1];
 								FSZ = 8;
 								BSTYLE = ButtonStyles.ISB_DARK;
-								if(E.ClickID==WIP)
+								if(E.ClickID==ID)
 								{
 									FSZ = 7;
 									BSTYLE = ButtonStyles.ISB_LIGHT;
 								}
 
-								Btn(E.UCID, WIP, ButtonStyles.ISB_CLICK | BSTYLE, LEF, TOP, WID, LEN, $"^{FSZ}{NAM} ({File.ReadAllLines(p).Length})");
-									WIP++;	
-								LEF += LEN;
+								Btn(E.UCID, ID, ButtonStyles.ISB_CLICK | BSTYLE, TOP, LEF, WID, LEN, $"^{FSZ}{NAM} ({File.ReadAllLines(p).Length})");
+									ID++;	
+								TOP += LEN;
 							}
 						}
 					}
 				}
 			}	
-			E.newID = WIP;
+			E.newID = ID;
 			for (byte i = E.newID; i <= E.oldID; i++)
 				Bfn(E.UCID, i);
 		}
@@ -242,32 +242,32 @@ namespace ClaViCo
 													case 12:
 												/*RDEL +/- or L_CLick +5 / R_CLick -5	*/if(!E.RightClick){if(E.DelPattern+5<=30){E.DelPattern+=5;}}else{if(E.DelPattern-5>0){E.DelPattern-=5;}}break;
 													default:
-															string[] layouts = Directory.GetFiles(Directory_Patterns);
-															if (layouts.Length > 0)
+															string[] patterns = Directory.GetFiles(Directory_Patterns);
+															if (patterns.Length > 0)
 															{
-																var Papercuts = new List<string>();
-																foreach (var p in layouts)
+																var Groups = new List<string>();
+																foreach (var p in patterns)
 																{
-																	string Cut = Path.GetFileNameWithoutExtension(p).Split('_')[0];
+																	string Group = Path.GetFileNameWithoutExtension(p).Split('_')[0];
 																	
-																	if (!Papercuts.Contains(Cut)) {
-																		Papercuts.Add(Cut);
+																	if (!Groups.Contains(Group)) {
+																		Groups.Add(Group);
 																	}
 																}
 
 																byte C = (byte)(clickid - 13);
-																if (C < Papercuts.Count){
+																if (C < Groups.Count){
 																	E.PatternMenu = C;
 																}
 																else
 																{
-																	var PatternsInPapercut = new List<string>();
-																	foreach (var p in layouts)
+																	var PatternsInGroup = new List<string>();
+																	foreach (var p in patterns)
 																	{
-																		if(Path.GetFileNameWithoutExtension(p).StartsWith(Papercuts.ElementAt(E.PatternMenu)))
-																			PatternsInPapercut.Add(p);
+																		if(Path.GetFileNameWithoutExtension(p).StartsWith(Groups.ElementAt(E.PatternMenu)))
+																			PatternsInGroup.Add(p);
 																	}
-																	string pattern = PatternsInPapercut[clickid - (12 + Papercuts.Count + 1)];
+																	string pattern = PatternsInGroup[clickid - (12 + Groups.Count + 1)];
 																	E.PatternName = Path.GetFileNameWithoutExtension(pattern).Split('_')[1];
 																	E.PatternOri.Info.Clear();
 																	//Gets patterns values..

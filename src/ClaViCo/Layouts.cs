@@ -247,14 +247,14 @@ namespace ClaViCo
 				bool scroll = dirPlusNames.Count > 20;
 				if (scroll)
 				{
-					const byte height2 = 63;
-					const byte top = 137;
+					const byte top = 63;
+					const byte left = 137;
 					clickID +=
 						GetScroller(
 							Conn.UCID,
 							clickID,
-							height2,
 							top,
+							left,
 							20,
 							btnH,
 							Conn.LayoutScroller,
