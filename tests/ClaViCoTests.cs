@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>ClaViCo's jobs, through new ClaViCo() and the game's side (track BL1).</summary>
+    /// <summary>What ClaViCo does for its players, through new ClaViCo() and the game's side (track BL1).</summary>
     public class ClaViCoTests
     {
         internal static HostSide Start(string console = "", Action before = null)

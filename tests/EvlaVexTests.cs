@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>EvlaVex's jobs, through new EvlaVex.Program() and the game's side.</summary>
+    /// <summary>What EvlaVex does for its players, through new EvlaVex.Program() and the game's side.</summary>
     public class EvlaVexTests
     {
         static HostSide Start()
