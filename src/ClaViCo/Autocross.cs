@@ -24,9 +24,9 @@ namespace ClaViCo {
                 Id++;
                 //Multipliers
                 byte i = 0;
-                byte topping = 24;
-                byte left = 20;
-                for (; i < GetMultiplier().Count; i++, Id++, topping += 5) {
+                byte left = 24;
+                byte top = 20;
+                for (; i < GetMultiplier().Count; i++, Id++, left += 5) {
                     Saturation = 8;
                     Trans = ButtonStyles.ISB_DARK;
                     if (GetMultiplier()[i] == CN.AutocrossMultiplier) {
@@ -36,7 +36,7 @@ namespace ClaViCo {
                         Saturation = 6;
                         Trans = ButtonStyles.ISB_LIGHT;
                     }
-                    Btn(CN.UCID, Id, Trans | ButtonStyles.ISB_CLICK, left, topping, 5, 5, "^" + Saturation + "x" + GetMultiplier()[i]);
+                    Btn(CN.UCID, Id, Trans | ButtonStyles.ISB_CLICK, top, left, 5, 5, "^" + Saturation + "x" + GetMultiplier()[i]);
                 }
 
                 //Specification
@@ -94,16 +94,16 @@ namespace ClaViCo {
                 Id++;
                 string[] Aligner = { "LEFT", "RIGHT", "UP", "DOWN" };
                 i = 0;
-                topping = 18;
-                left = 41;
-                for (; i < Aligner.Length; i++, Id++, topping += 9) {
+                left = 18;
+                top = 41;
+                for (; i < Aligner.Length; i++, Id++, left += 9) {
                     Saturation = 8;
                     Trans = ButtonStyles.ISB_CLICK | ButtonStyles.ISB_DARK;
                     if (i + 1 == CN.ObjectAlligner) {
                         Saturation = 7;
                         Trans = ButtonStyles.ISB_CLICK | ButtonStyles.ISB_LIGHT;
                     }
-                    Btn(CN.UCID, Id, Trans, left, topping, 9, 5, "^" + Saturation + Aligner[i]);
+                    Btn(CN.UCID, Id, Trans, top, left, 9, 5, "^" + Saturation + Aligner[i]);
                 }
                 //Others
                 Btn(CN.UCID, Id, ButtonStyles.ISB_LIGHT | ButtonStyles.ISB_CLICK | ButtonStyles.ISB_C1 | ButtonStyles.ISB_C4, 46, 18, 6, 5, "Exit");
