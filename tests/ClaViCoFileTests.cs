@@ -19,6 +19,8 @@ namespace Tests
             Sent(host, "PMO_ADD_OBJECTS");
             host.Chat(1, "!spo 3 Line1 Cones");
             host.Message(1, "Error. Amount (3) exceeds 30 or exceeds amount of objects added (2)");
+            host.Chat(1, "!spo x Line1 Cones");
+            host.Message(1, "Error. Amount (x) exceeds 30");
             host.Chat(1, "!spo 2 Line1 Cones");
             host.Message(1, "Your pattern Line1 was saved to database (2 objects) in group CONES");
             Assert.Equal(new[] { "X1594 Y700 Z0 H0 I20 F0", "X1588 Y700 Z0 H0 I20 F0" }, File.ReadAllLines("patterns/CONES_Line1.txt"));
@@ -41,6 +43,17 @@ namespace Tests
             for (int i = 0; i < 26; i++) File.WriteAllText("patterns/CONES_More" + i + ".txt", "");
             host.Chat(1, "!spo 1 Line2 Cones");
             host.Message(1, "Error. Max amount of patterns reached (27)");
+
+            host.Chat(1, "!spo 1 Gate Cone");
+            host.Message(1, "Your pattern Gate was saved");
+            host.Mark();
+            host.Click(1, 1);
+            host.Click(1, (byte)(int)host.WaitFor("IS_BTN", p => Text(p) == "^0CONE [1]")["ClickID"]);
+            host.Click(1, 15);
+            host.Button(1, 15, "^7Gate (1)");
+            host.Mark();
+            host.Click(1, 89, "ISB_SHIFT");
+            Assert.Single(Sent(host, "PMO_ADD_OBJECTS")["Info"].AsArray());
         }
 
         [Fact]
@@ -107,6 +120,14 @@ namespace Tests
             host.Click(1, 104);
             host.Button(1, 116, "^0L19");
             host.Button(1, 117, "^019");
+            host.Mark();
+            host.Click(1, 108);
+            host.Button(1, 116, "^0L19");
+            host.Click(1, 116);
+            host.Button(1, 116, "^7L19");
+            host.Mark();
+            host.Click(1, 108);
+            host.Button(1, 173, "^0L00");
         }
     }
 }

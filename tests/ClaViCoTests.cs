@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Pipes;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
@@ -9,7 +10,7 @@ namespace Tests
     /// <summary>What ClaViCo does for its players, through new ClaViCo() and the game's side (track BL1).</summary>
     public class ClaViCoTests
     {
-        internal static HostSide Start(string console = "", Action before = null)
+        internal static HostSide Start(TextReader console = null, Action before = null)
         {
             var host = new HostSide("SETTINGS.txt", "/admin=pass\n/port={port}\n/host=127.0.0.1\n/interval=100\n/affix=!\n");
             before?.Invoke();
@@ -54,7 +55,9 @@ namespace Tests
         [Fact]
         public void StartConnectsWithItsSettingsAndTakesTheTrackName()
         {
-            HostSide host = Start("Hello players\n", () =>
+            var output = new StringWriter();
+            Console.SetOut(output);
+            HostSide host = Start(new StringReader("Hello players\n"), () =>
             {
                 Directory.CreateDirectory("layouts");
                 File.WriteAllText("layouts/BL1_Demo.txt", "X1 Y2 Z0 H0 I20 F0\n");
@@ -71,6 +74,8 @@ namespace Tests
             host.Button(1, 110, "^0Demo");
             host.Button(1, 111, "^01");
             Assert.Empty(host.Since("IS_BTN", p => Text(p).Contains("Other")));
+            // the console's input has ended, which is no connection error
+            Assert.DoesNotContain("could not connect", output.ToString());
         }
 
         [Fact]
@@ -121,21 +126,26 @@ namespace Tests
             host.Chat(1, "!help");
             host.Chat(1, "!nonsense");
             host.WaitFor("IS_MTC", 20, p => (int)p["UCID"] == 1 && ((string)p["Msg"]).StartsWith("^7!"));
-            host.Chat(1, "!ac meet at the pits");
-            host.Message(3, "^7meet at the pits");
-            host.Message(1, "^7meet at the pits");
+            host.Chat(1, "!ac Mac meets you at the pits!");
+            host.Message(3, "^7Mac meets you at the pits!");
+            host.Message(1, "^7Mac meets you at the pits!");
             Assert.Empty(host.Since("IS_MTC", p => (int)p["UCID"] == 2 || ((string)p["Msg"]).Contains("not for admins")));
         }
 
         [Fact]
         public void ReinitConnectsAgain()
         {
-            HostSide host = Start();
+            var console = new AnonymousPipeServerStream(PipeDirection.Out);
+            HostSide host = Start(new StreamReader(new AnonymousPipeClientStream(PipeDirection.In, console.ClientSafePipeHandle)));
             host.Join(1, true);
             host.Mark();
             host.Chat(1, "!reinit");
             host.WaitFor("IS_ISI");
             host.WaitFor("IS_TINY", p => (string)p["SubT"] == "TINY_SST");
+            // the console line waits out the second in which ClaViCo keeps quiet after a reinit
+            System.Threading.Thread.Sleep(1100);
+            new StreamWriter(console) { AutoFlush = true }.WriteLine("Back again");
+            host.Message(255, "^2Back again");
         }
 
         [Fact]
@@ -269,6 +279,11 @@ namespace Tests
             host.Button(1, 89, "^2Add ^8(0)");
 
             host.Click(1, 87);
+            Layout(host, "PMO_ADD_OBJECTS", 1);
+            host.Button(1, 10, "^01/900");
+            host.Mark();
+            Layout(host, "PMO_DEL_OBJECTS", 1);
+            host.Button(1, 89, "^2Add ^8(0)");
             host.Mark();
             Layout(host, "PMO_LOADING_FILE", 1, 10, 0, 128);
             Layout(host, "PMO_LOADING_FILE", 3, 0, 20, 0, 1);

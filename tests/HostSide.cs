@@ -34,9 +34,9 @@ namespace Tests
         }
 
         /// <summary>Starts a program as its users do; a constructor that waits on the console never returns.</summary>
-        public void Start(Action program, string console = "")
+        public void Start(Action program, TextReader console = null)
         {
-            Console.SetIn(new StringReader(console));
+            Console.SetIn(console ?? new StringReader(""));
             new Thread(() => { try { program(); } catch (InvalidOperationException) { } }) { IsBackground = true }.Start();
         }
 

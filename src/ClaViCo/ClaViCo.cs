@@ -58,7 +58,7 @@ namespace ClaViCo
         public const double AUT_CHECKPOINTS_LENGTH_IN_METERS = 2d;
         public static List<OBJECT> AUX_OBJECTS;
         //---------------------------------------
-        InSim ins = new InSim();
+        static InSim ins = new InSim();
         ICP icp = new ICP();
         Dictionary<byte, Data> CNS = new Dictionary<byte, Data>(); //CNS: ReqI, UCID, LName, PName, Admin, Result
         Dictionary<byte, byte> IDS = new Dictionary<byte, byte>(); //IDS: ReqI, PLID
@@ -132,7 +132,7 @@ namespace ClaViCo
                 ins.Bind<IS_STA>(new_STA);
                 ins.Bind<IS_VER>(new_VER);
                 ins.Bind<IS_VTN>(new_VTN);
-                ins.Unbind<IS_OBH>(new_OBH);
+                ins.Bind<IS_OBH>(new_OBH);
                 icp.FLAGS = InSimFlags.ISF_MCI | InSimFlags.ISF_CON | InSimFlags.ISF_OBH | InSimFlags.ISF_AXM_LOAD | InSimFlags.ISF_AXM_EDIT;
                 ins.Initialize(new InSimSettings {
                     Port = icp.PORT,
@@ -151,6 +151,7 @@ namespace ClaViCo
                 while (true)
                 {
                     string cmd = Console.ReadLine();
+                    if (cmd == null) { System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite); }
 
                     if (cmd.StartsWith("!"))
                     {
@@ -163,8 +164,9 @@ namespace ClaViCo
                     else Mtc2(SEP.HOSTNAME + "^7 : ^2" + cmd);
                 }
             }
-            catch
+            catch (Exception e)
             {
+                LogError(e.Message);
                 Console.ForegroundColor = ConsoleColor.Red;
                 Console.WriteLine("Error, ClaViCo could not connect, possible reasons:");
                 Console.WriteLine("-> LFS dedi was not found");
@@ -601,13 +603,13 @@ namespace ClaViCo
 
                     case UserType.MSO_PREFIX: // Prefix message
                         //Get the text without the prefix char
-                        Temp = d.pMSO.Msg.Split(icp.AFFIX)[1];
+                        Temp = d.pMSO.Msg.Split(icp.AFFIX, 2)[1];
 
                         //a command followed by a data string
                         if (Temp.Contains(" "))
                         {
                             d.Msg.COMMAND = Temp.Split(' ')[0];
-                            d.Msg.DATA_STRING = Temp.Replace(d.Msg.COMMAND + " ", "");
+                            d.Msg.DATA_STRING = Temp.Substring(d.Msg.COMMAND.Length + 1);
                         }
                         else //it might be a command without data string
                         {

@@ -264,7 +264,7 @@ namespace ClaViCo
 																	var PatternsInGroup = new List<string>();
 																	foreach (var p in patterns)
 																	{
-																		if(Path.GetFileNameWithoutExtension(p).StartsWith(Groups.ElementAt(E.PatternMenu)))
+																		if(Path.GetFileNameWithoutExtension(p).StartsWith(Groups.ElementAt(E.PatternMenu) + "_"))
 																			PatternsInGroup.Add(p);
 																	}
 																	string pattern = PatternsInGroup[clickid - (12 + Groups.Count + 1)];

@@ -117,7 +117,7 @@ namespace ClaViCo
 								Bfn(Conn.UCID, i);
 							}
 							dirPlusNames.Remove(
-								dirPlusNames.Single(t => t[0] == Conn.SelectedLayout));
+								dirPlusNames.SingleOrDefault(t => t[0] == Conn.SelectedLayout));
 							Layouts(Conn.UCID, 0);
 							break;
 						case 109:
@@ -247,6 +247,7 @@ namespace ClaViCo
 				bool scroll = dirPlusNames.Count > 20;
 				if (scroll)
 				{
+					Conn.LayoutScroller = Math.Min(Conn.LayoutScroller, dirPlusNames.Count - 20);
 					const byte top = 63;
 					const byte left = 137;
 					clickID +=

@@ -247,8 +247,8 @@ namespace ClaViCo
                         }
                         if (canSave)
                         {
-                            byte amount = Convert.ToByte(amountText);
-                            if (amount <= AUT_PACKET_MAX && amount <= data.Objects.Info.Count)
+                            bool isAmount = byte.TryParse(amountText, out byte amount);
+                            if (isAmount && amount <= AUT_PACKET_MAX && amount <= data.Objects.Info.Count)
                             {
                                 using (TextWriter writer = File.CreateText(path))
                                 {
@@ -312,7 +312,7 @@ namespace ClaViCo
                         break;
                     case ActionFlags.PMO_DEL_OBJECTS:
                         {
-                            for (byte i = 0; i < AUP.CHECKPOINTS.Info.Count; i++)
+                            for (int i = AUP.CHECKPOINTS.Info.Count - 1; i >= 0; i--)
                             {
                                 if (AUP.CHECKPOINTS.Info[i].X == oi.X && AUP.CHECKPOINTS.Info[i].Y == oi.Y)
                                 {
@@ -569,7 +569,7 @@ namespace ClaViCo
                         {
                             for (byte i = 0; i < axm.Info.Count; i++)
                             {
-                                for (int j = 0; j < AUP.OBJECTS.Info.Count; j++)
+                                for (int j = AUP.OBJECTS.Info.Count - 1; j >= 0; j--)
                                 {
                                     if (AUP.OBJECTS.Info[j].X == axm.Info[i].X && AUP.OBJECTS.Info[j].Y == axm.Info[i].Y && AUP.OBJECTS.Info[j].Zchar == axm.Info[i].Zchar && AUP.OBJECTS.Info[j].Heading == axm.Info[i].Heading)
                                     {
@@ -582,7 +582,7 @@ namespace ClaViCo
                                 Data data = CNS[ucid];
                                 for (byte i = 0; i < axm.Info.Count; i++)
                                 {
-                                    for (int j = 0; j < data.Objects.Info.Count; j++)
+                                    for (int j = data.Objects.Info.Count - 1; j >= 0; j--)
                                     {
                                         if (data.Objects.Info[j].X == axm.Info[i].X && data.Objects.Info[j].Y == axm.Info[i].Y && data.Objects.Info[j].Zchar == axm.Info[i].Zchar && data.Objects.Info[j].Heading == axm.Info[i].Heading)
                                         {
