@@ -552,12 +552,12 @@ namespace EvlaVex
             {
                 clsConnection Player = Connections[GetUcid(mso.UCID)];
 
-                if (mso.Msg.Contains("build"))
+                if (mso.Msg.EndsWith(": build"))
                 {
 
                     Autocross(Player.UniqueID);
                 }
-                else if (mso.Msg.Contains("reinit") && Player.IsAdmin)
+                else if (mso.Msg.EndsWith(": reinit") && Player.IsAdmin)
                 {
                     for (byte clicker = 0; clicker < 240; clicker++)
                     {
@@ -572,7 +572,7 @@ namespace EvlaVex
                     insim.Disconnect();
                     Program Program = new Program();
                 }
-                else if (mso.Msg.Contains("!axclear") && Player.IsAdmin)
+                else if (mso.Msg.EndsWith(": !axclear") && Player.IsAdmin)
                 {
                     insim.Send("/axclear");
                 }
@@ -609,7 +609,7 @@ namespace EvlaVex
             insim.Bind<IS_MSO>(MessageOut);
             #endregion
 
-            StreamReader SR = new StreamReader("settings.txt");
+            using StreamReader SR = new StreamReader("settings.txt");
 
             string line = null;
             while ((line = SR.ReadLine()) != null)
@@ -2260,7 +2260,8 @@ namespace EvlaVex
                     switch (RealClient.ClickID)
                     {
                         case 31:
-                            RealClient.CircleEdgeSpace = byte.Parse(RealClient.BttText);
+                            byte space = byte.Parse(RealClient.BttText);
+                            if (space > 0) RealClient.CircleEdgeSpace = space;
                             insim.Send(new IS_MTC { UCID = RealClient.UniqueID, Msg = "^8EdgeSpacing: ^2" + RealClient.CircleEdgeSpace });
                             break;
                         case 32:

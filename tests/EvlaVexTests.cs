@@ -78,12 +78,18 @@ namespace Tests
             host.Chat(1, "build");
             host.WaitFor("IS_BFN", p => (int)p["ClickID"] == 239);
             host.Mark();
+            host.Chat(1, "we build it later");
+            host.Chat(1, "no reinit now");
+            host.Chat(1, "type !axclear to clear it");
             host.Join(2, false);
             host.Chat(2, "!axclear");
             host.Chat(2, "reinit");
             host.Chat(1, "build");
             host.Button(1, 239);
+            host.Join(3, false);
+            host.Message(3, "shift + i");
             Assert.Empty(host.Since("IS_MST"));
+            Assert.Empty(host.Since("IS_BFN", p => (int)p["ClickID"] == 239));
             host.Click(1, 239);
             host.WaitFor("IS_BFN", p => (int)p["ClickID"] == 239);
             host.Chat(1, "!axclear");
@@ -176,6 +182,9 @@ namespace Tests
                 host.WaitFor("IS_AXM", 8).Select(p => ((int)p["Info"][0]["X"], (int)p["Info"][0]["Y"])));
             host.Click(1, 14);
             host.TypeIn(1, 31, "90");
+            host.Button(1, 34, "^0Objects: 4");
+            host.Mark();
+            host.TypeIn(1, 31, "0");
             host.Button(1, 34, "^0Objects: 4");
             host.Mark();
             host.Click(1, 41);
