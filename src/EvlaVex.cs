@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using InSimDotNet;
 using InSimDotNet.Packets;
 
@@ -551,13 +552,14 @@ namespace EvlaVex
             try
             {
                 clsConnection Player = Connections[GetUcid(mso.UCID)];
+                string Msg = Regex.Replace(mso.Msg, @"\^[0-9]", ""); // the host's form: ^7Name ^7: ^8text
 
-                if (mso.Msg.EndsWith(": build"))
+                if (Msg.EndsWith(": build"))
                 {
 
                     Autocross(Player.UniqueID);
                 }
-                else if (mso.Msg.EndsWith(": reinit") && Player.IsAdmin)
+                else if (Msg.EndsWith(": reinit") && Player.IsAdmin)
                 {
                     for (byte clicker = 0; clicker < 240; clicker++)
                     {
@@ -572,7 +574,7 @@ namespace EvlaVex
                     insim.Disconnect();
                     Program Program = new Program();
                 }
-                else if (mso.Msg.EndsWith(": !axclear") && Player.IsAdmin)
+                else if (Msg.EndsWith(": !axclear") && Player.IsAdmin)
                 {
                     insim.Send("/axclear");
                 }

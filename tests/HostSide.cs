@@ -44,7 +44,7 @@ namespace Tests
 
         public void Join(byte ucid, bool admin) => Send(new { Type = "IS_NCN", UCID = ucid, UName = "user" + ucid, PName = "Player" + ucid, Admin = admin, Total = 2 });
 
-        public void Chat(byte ucid, string text) => Send(new { Type = "IS_MSO", UCID = ucid, UserType = text.StartsWith("!") ? "MSO_PREFIX" : "MSO_USER", Msg = "Player" + ucid + " : " + text });
+        public void Chat(byte ucid, string text) => Send(new { Type = "IS_MSO", UCID = ucid, UserType = text.StartsWith("!") ? "MSO_PREFIX" : "MSO_USER", Msg = "^7Player" + ucid + " ^7: ^8" + text });
 
         public void Click(byte ucid, byte id, string flags = "ISB_LMB") => Send(new { Type = "IS_BTC", UCID = ucid, ClickID = id, CFlags = flags });
 
